@@ -153,7 +153,7 @@ namespace LookAtAppVFile
                     // earlier file put there.
                     if (inx >= 0)
                     {
-                        ze = zipFile.get_EntryByIndex(inx);
+                        ze = zipFile[inx];
                         if (ze.IsCompressionMethodSupported())
                         {
                             using (Stream s = zipFile.GetInputStream(ze))
@@ -228,7 +228,7 @@ namespace LookAtAppVFile
                     // list updates as items are added anyway.
                     if (inx >= 0)
                     {
-                        ze = zipFile.get_EntryByIndex(inx);
+                        ze = zipFile[inx];
                         if (ze.IsCompressionMethodSupported())
                         {
                             using (Stream s = zipFile.GetInputStream(ze))
@@ -269,7 +269,7 @@ namespace LookAtAppVFile
             if (inx >= 0)
             {
                 ImportantCollection imps = new ImportantCollection();
-                ZipEntry ze = zipFile.get_EntryByIndex(inx);
+                ZipEntry ze = zipFile[inx];
 
                 imps.Name = ze.Name;
                 imps.CompressedSize = ze.CompressedSize;
@@ -284,7 +284,7 @@ namespace LookAtAppVFile
                 // ExtraData is built up as text, with records separated by "; " and each one shown
                 // as tag[length] in hex.
                 imps.ExtraData = "";
-                for (int inx4 = 0; inx4 < ze.ExtraData.Length; )
+                for (int inx4 = 0; inx4 < (ze.ExtraData ?? new byte[0]).Length; )
                 {
                     if (imps.ExtraData.Length > 0)
                         imps.ExtraData += "; ";
