@@ -442,8 +442,7 @@ namespace LookAtAppVFile
 
         /// <summary>
         /// Parses one TypeLibrary. Its version list is built from the nested Versions element, and
-        /// its own versionnumber comes from any VersionNumber element seen while walking the
-        /// subtree.
+        /// its own versionnumber comes from its Version or VersionNumber element.
         /// </summary>
         private ComTypeLibrary ParseAnComTypeLibrary(XmlReader xC)
         {
@@ -519,10 +518,8 @@ namespace LookAtAppVFile
                                 }
                                 break;
 
-                            // In the sample above the library-level version is written as Version,
-                            // which does not match this case. It reaches the unknown-element
-                            // branch, so versionnumber is filled only where an element is named
-                            // VersionNumber.
+                            case "VERSION":
+                            case "APPV:VERSION":
                             case "VERSIONNUMBER":
                             case "APPV:VERSIONNUMBER":
                                 try

@@ -30,8 +30,8 @@ namespace LookAtAppVFile {
                             case "APPV:URLASSOCIATION":
                                 break;
 
-                            case "TYPE":
-                            case "APPV:TYPE":
+                            case "SCHEME":
+                            case "APPV:SCHEME":
                                 // Each field has its own try, so a failing value is logged at
                                 // level 10 and the remaining fields are still read.
                                 try {
@@ -268,12 +268,13 @@ namespace LookAtAppVFile {
         private void ParseAnFtaExtension(XmlReader xF, AppVManifest.FileTypeAssociation fta) {
 
             // The first Read returns the FileExtension element itself, which is why that name is
-            // an empty case below.
+            // a case below, where its MimeAssociation attribute is read.
             while (xF.Read()) {
                 switch (xF.NodeType) {
-                    case XmlNodeType.Attribute:
+                    case XmlNodeType.Element:
                         switch (xF.Name.ToUpper()) {
-                            case "MIMEASSOCIATION":
+                            case "FILEEXTENSION":
+                            case "APPV:FILEEXTENSION":
                                 try {
                                     // GetAttribute looks the attribute up by exact name. A missing
                                     // attribute yields null, which is stored as it is.
@@ -281,21 +282,6 @@ namespace LookAtAppVFile {
                                 }
                                 catch {
                                 }
-                                break;
-
-                            default:
-                                Unknown4Debug(xF.Name);
-                                ManifestDebugToLog(11, "AppXManifest:FileTypeAssociation.FileExtension Unknown attribute=" + xF.Name);
-                                break;
-                        }
-                        break;
-
-                    case XmlNodeType.Element:
-                        switch (xF.Name.ToUpper()) {
-                            case "FILEEXTENSION":
-                                break;
-
-                            case "APPV:FILEEXTENSION":
                                 break;
 
                             // PreviewHandler is only a container. Its ClassID child is matched at
@@ -782,7 +768,7 @@ namespace LookAtAppVFile {
                             case "FRIENDLYTYPENAME":
                             case "APPV:FRIENDLYTYPENAME":
                                 try {
-                                    urlp.applicationurlprotocol.defaulticon = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.friendlytypename = xU.ReadElementContentAsString();
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.FriendlyTypeName ERR=" + e.Message);                                        
@@ -1024,7 +1010,7 @@ namespace LookAtAppVFile {
                             case "DEFAULTICON":
                             case "APPV:DEFAULTICON":
                                 try {
-                                    email.description = xE.ReadElementContentAsString();
+                                    email.defaulticon = xE.ReadElementContentAsString();
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.DefaultIcon ERR=" + e.Message);                                        
@@ -1177,7 +1163,7 @@ namespace LookAtAppVFile {
                             case "DEFAULTICON":
                             case "APPV:DEFAULTICON":
                                 try {
-                                    browser.description = xE.ReadElementContentAsString();
+                                    browser.defaulticon = xE.ReadElementContentAsString();
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Browser.DefaultIcon ERR=" + e.Message);                                        

@@ -691,7 +691,7 @@ namespace LookAtAppVFile
                                             // so these fields can end up null even though they
                                             // start as "".
                                             PVAD_Long = xml1.GetAttribute("Root");
-                                            PVAD_Short = xml1.GetAttribute("Long");
+                                            PVAD_Short = xml1.GetAttribute("Short");
                                         }
                                         break;
 
