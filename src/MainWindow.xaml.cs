@@ -284,7 +284,7 @@ namespace LookAtAppVFile
                 // ExtraData is built up as text, with records separated by "; " and each one shown
                 // as tag[length] in hex.
                 imps.ExtraData = "";
-                for (int inx4 = 0; inx4 < (ze.ExtraData ?? new byte[0]).Length; )
+                for (int inx4 = 0; inx4 < (ze.ExtraData?.Length ?? 0); )
                 {
                     if (imps.ExtraData.Length > 0)
                         imps.ExtraData += "; ";
