@@ -73,10 +73,10 @@ namespace LookAtAppVFile
 		                    case "TARGET":
                                 try
                                 {
-                                    // This reads the text content and moves the reader past the
+                                    // This reads the text content and leaves the reader on the
                                     // Target end tag. A failure is logged and the target stays
                                     // unset.
-                                    a.target = xA.ReadElementContentAsString();
+                                    a.target = ReadElementContentToEndTag(xA);
                                 }
                                 catch (Exception e)
                                 {
@@ -106,7 +106,7 @@ namespace LookAtAppVFile
                                                     case "NAME":
                                                         try
                                                         {
-                                                            a.visualelements.name = xA.ReadElementContentAsString();
+                                                            a.visualelements.name = ReadElementContentToEndTag(xV);
                                                         }
 				                                        catch (Exception e)
                                                         {
@@ -116,7 +116,7 @@ namespace LookAtAppVFile
                                                     case "VERSION":
                                                         try
                                                         {
-                                                            a.visualelements.version = xA.ReadElementContentAsString();
+                                                            a.visualelements.version = ReadElementContentToEndTag(xV);
                                                         }
 				                                        catch (Exception e)
                                                         {
@@ -497,7 +497,7 @@ namespace LookAtAppVFile
 		                        string sub = xS.GetAttribute("Subcategory");
 		                        s.subcategory = sub;
 		                        
-                                switch (sub.ToUpper())
+                                switch (sub?.ToUpper())
                                 {
 		                            case "COLUMNHANDLER":
                                         try
@@ -726,9 +726,9 @@ namespace LookAtAppVFile
                                         Unknown4Debug(xS.Name);
                                         try
                                         {
-                                            // ReadInnerXml consumes the element, including its end
-                                            // tag, and moves the reader to the following node.
-                                            string ch = xS.ReadInnerXml();
+                                            // ReadInnerXmlToEndTag reads the element's markup and
+                                            // leaves the reader on its end tag.
+                                            string ch = ReadInnerXmlToEndTag(xS);
 
                                             s.unknowntypehandlers.Add(ch);
                                         }
@@ -1374,14 +1374,14 @@ namespace LookAtAppVFile
                                     break;
 
                                 case "CLASSID":
-                                    // ReadElementString needs a simple text-only element and
+                                    // ReadElementContentToEndTag needs a text-only element and
                                     // throws on child elements. That exception ends this handler's
                                     // parsing through the catch below.
-                                    eh.classid = xR.ReadElementString();
+                                    eh.classid = ReadElementContentToEndTag(xR);
                                     break;
 
                                 case "APPV:CLASSID":
-                                    eh.classid = xR.ReadElementString();
+                                    eh.classid = ReadElementContentToEndTag(xR);
                                     break;
 
                                 case "CLASSES":

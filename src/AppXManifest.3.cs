@@ -254,11 +254,11 @@ namespace LookAtAppVFile
                             case "APPV:CLASSID":
                                 try
                                 {
-                                    // ReadElementContentAsString reads the text of a simple
-                                    // element and moves the reader past its end tag. It throws if
+                                    // ReadElementContentToEndTag reads the text of a simple
+                                    // element and leaves the reader on its end tag. It throws if
                                     // the element contains child elements, and that exception is
                                     // caught and logged here.
-                                    newComClass.classid = xC.ReadElementContentAsString();
+                                    newComClass.classid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -272,7 +272,7 @@ namespace LookAtAppVFile
                                 {
                                     // A later duplicate NAME element overwrites the earlier value.
                                     // The same holds for every single-value field in this method.
-                                    newComClass.name = xC.ReadElementContentAsString();
+                                    newComClass.name = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -284,7 +284,7 @@ namespace LookAtAppVFile
                             case "APPV:PROGID":
                                 try
                                 {
-                                    newComClass.progid = xC.ReadElementContentAsString();
+                                    newComClass.progid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -296,7 +296,7 @@ namespace LookAtAppVFile
                             case "APPV:VERSIONINDEPENDENTPROGID":
                                 try
                                 {
-                                    newComClass.versionindependentprogid = xC.ReadElementContentAsString();
+                                    newComClass.versionindependentprogid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -308,7 +308,7 @@ namespace LookAtAppVFile
                             case "APPV:TYPELIBRARYID":
                                 try
                                 {
-                                    newComClass.typelibraryid = xC.ReadElementContentAsString();
+                                    newComClass.typelibraryid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -336,7 +336,7 @@ namespace LookAtAppVFile
                                 {
                                     // Unlike INPROCSERVER, INPROCHANDLER is taken as plain text
                                     // content.
-                                    newComClass.inprochandler = xC.ReadElementContentAsString();
+                                    newComClass.inprochandler = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -361,7 +361,7 @@ namespace LookAtAppVFile
                             case "APPV:SHORTDISPLAYNAME":
                                 try
                                 {
-                                    newComClass.shortdisplayname = xC.ReadElementContentAsString();
+                                    newComClass.shortdisplayname = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -373,7 +373,7 @@ namespace LookAtAppVFile
                             case "APPV:APPLICATIONNAME":
                                 try
                                 {
-                                    newComClass.applicationname = xC.ReadElementContentAsString();
+                                    newComClass.applicationname = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -401,7 +401,7 @@ namespace LookAtAppVFile
                             case "APPV:DEFAULTICON":
                                 try
                                 {
-                                    newComClass.defaulticon = xC.ReadElementContentAsString();
+                                    newComClass.defaulticon = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -413,7 +413,7 @@ namespace LookAtAppVFile
                             case "APPV:INSERTABLEOBJECT":
                                 try
                                 {
-                                    newComClass.insertableobject = xC.ReadElementContentAsString();
+                                    newComClass.insertableobject = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -461,7 +461,7 @@ namespace LookAtAppVFile
                             case "APPV:DEFAULTEXTENSION":
                                 try
                                 {
-                                    newComClass.defaultextension = xC.ReadElementContentAsString();
+                                    newComClass.defaultextension = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -473,7 +473,7 @@ namespace LookAtAppVFile
                             case "APPV:ACTIVEXCONTROL":
                                 try
                                 {
-                                    newComClass.activexcontrol = xC.ReadElementContentAsString();
+                                    newComClass.activexcontrol = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -485,7 +485,7 @@ namespace LookAtAppVFile
                             case "APPV:APPID":
                                 try
                                 {
-                                    newComClass.appid = xC.ReadElementContentAsString();
+                                    newComClass.appid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -497,7 +497,7 @@ namespace LookAtAppVFile
                             case "APPV:TOOLBOXBITMAP32":
                                 try
                                 {
-                                    newComClass.toolboxbitmap32 = xC.ReadElementContentAsString();
+                                    newComClass.toolboxbitmap32 = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -509,7 +509,7 @@ namespace LookAtAppVFile
                             case "APPV:VERSION":
                                 try
                                 {
-                                    newComClass.version = xC.ReadElementContentAsString();
+                                    newComClass.version = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -521,7 +521,7 @@ namespace LookAtAppVFile
                             case "APPV:DISPLAYNAME":
                                 try
                                 {
-                                    newComClass.displayname = xC.ReadElementContentAsString();
+                                    newComClass.displayname = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -535,7 +535,7 @@ namespace LookAtAppVFile
                             case "APPV:DISABLELOWILPROCESSISOLATION":
                                 try
                                 {
-                                    newComClass.disablelowilprocessisolation = xC.ReadElementContentAsString();
+                                    newComClass.disablelowilprocessisolation = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -547,7 +547,7 @@ namespace LookAtAppVFile
                             case "APPV:AUTOTREATAS":
                                 try
                                 {
-                                    newComClass.autotreatas = xC.ReadElementContentAsString();
+                                    newComClass.autotreatas = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -559,7 +559,7 @@ namespace LookAtAppVFile
                             case "APPV:TREATAS":
                                 try
                                 {
-                                    newComClass.treatas = xC.ReadElementContentAsString();
+                                    newComClass.treatas = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -571,7 +571,7 @@ namespace LookAtAppVFile
                             case "APPV:AUTOCONVERTTO":
                                 try
                                 {
-                                    newComClass.autoconvertto = xC.ReadElementContentAsString();
+                                    newComClass.autoconvertto = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -679,7 +679,7 @@ namespace LookAtAppVFile
                             case "APPV:LIBRARY":
                                 try
                                 {
-                                    newComInprocServer.library = xI.ReadElementContentAsString();
+                                    newComInprocServer.library = ReadElementContentToEndTag(xI);
                                 }
                                 catch (Exception e)
                                 {
@@ -691,7 +691,7 @@ namespace LookAtAppVFile
                             case "APPV:THREADINGMODEL":
                                 try
                                 {
-                                    newComInprocServer.threadingmodel = xI.ReadElementContentAsString();
+                                    newComInprocServer.threadingmodel = ReadElementContentToEndTag(xI);
                                 }
                                 catch (Exception e)
                                 {
@@ -705,7 +705,7 @@ namespace LookAtAppVFile
                             case "APPV:CLASS":
                                 try
                                 {
-                                    newComInprocServer.class_string = xI.ReadElementContentAsString();
+                                    newComInprocServer.class_string = ReadElementContentToEndTag(xI);
                                 }
                                 catch (Exception e)
                                 {
@@ -717,7 +717,7 @@ namespace LookAtAppVFile
                             case "APPV:ASSEMBLY":
                                 try
                                 {
-                                    newComInprocServer.assembly = xI.ReadElementContentAsString();
+                                    newComInprocServer.assembly = ReadElementContentToEndTag(xI);
                                 }
                                 catch (Exception e)
                                 {
@@ -729,7 +729,7 @@ namespace LookAtAppVFile
                             case "APPV:RUNTIMEVERSION":
                                 try
                                 {
-                                    newComInprocServer.runtimeversion = xI.ReadElementContentAsString();
+                                    newComInprocServer.runtimeversion = ReadElementContentToEndTag(xI);
                                 }
                                 catch (Exception e)
                                 {
@@ -789,7 +789,7 @@ namespace LookAtAppVFile
                             case "APPV:COMMANDLINE":
                                 try
                                 {
-                                    newComLocalServer.commandline = xI.ReadElementContentAsString();
+                                    newComLocalServer.commandline = ReadElementContentToEndTag(xI);
                                 }
                                 catch (Exception e)
                                 {
@@ -801,7 +801,7 @@ namespace LookAtAppVFile
                             case "APPV:SERVEREXECUTABLE":
                                 try
                                 {
-                                    newComLocalServer.serverexecutable = xI.ReadElementContentAsString();
+                                    newComLocalServer.serverexecutable = ReadElementContentToEndTag(xI);
                                 }
                                 catch (Exception e)
                                 {
@@ -862,7 +862,7 @@ namespace LookAtAppVFile
                             case "APPV:READABLE":
                                 try
                                 {
-                                    newComConversion.Readable = xC.ReadElementContentAsString();
+                                    newComConversion.Readable = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -874,7 +874,7 @@ namespace LookAtAppVFile
                             case "APPV:READWRITABLE":
                                 try
                                 {
-                                    newComConversion.ReadWritable = xC.ReadElementContentAsString();
+                                    newComConversion.ReadWritable = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -996,7 +996,7 @@ namespace LookAtAppVFile
                             case "APPV:INTERFACEID":
                                 try
                                 {
-                                    newComInterface.interfaceid = xC.ReadElementContentAsString();
+                                    newComInterface.interfaceid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -1008,7 +1008,7 @@ namespace LookAtAppVFile
                             case "APPV:DESCRIPTION":
                                 try
                                 {
-                                    newComInterface.description = xC.ReadElementContentAsString();
+                                    newComInterface.description = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -1020,10 +1020,10 @@ namespace LookAtAppVFile
                             case "APPV:NUMMETHODS":
                                 try
                                 {
-                                    // ReadElementContentAsInt throws for text that is not an
+                                    // XmlConvert.ToInt32 throws for text that is not an
                                     // integer, for example "12a" or an empty element. The
                                     // exception is logged and nummethods keeps its default.
-                                    newComInterface.nummethods = xC.ReadElementContentAsInt();
+                                    newComInterface.nummethods = XmlConvert.ToInt32(ReadElementContentToEndTag(xC));
                                 }
                                 catch (Exception e)
                                 {
@@ -1035,7 +1035,7 @@ namespace LookAtAppVFile
                             case "APPV:PROXYSTUBCLASSID":
                                 try
                                 {
-                                    newComInterface.proxystubclassid = xC.ReadElementContentAsString();
+                                    newComInterface.proxystubclassid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -1072,7 +1072,7 @@ namespace LookAtAppVFile
                             case "APPV:BASEINTERFACE":
                                 try
                                 {
-                                    newComInterface.baseinterface = xC.ReadElementContentAsString();
+                                    newComInterface.baseinterface = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {

@@ -58,7 +58,7 @@ namespace LookAtAppVFile
                                 // goes on, so a bad value leaves only that field unset.
                                 try
                                 {
-                                    cp.name = xC.ReadElementContentAsString();
+                                    cp.name = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -70,7 +70,7 @@ namespace LookAtAppVFile
                             case "APPV:DESCRIPTION":
                                 try
                                 {
-                                    cp.description= xC.ReadElementContentAsString();
+                                    cp.description= ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -83,7 +83,7 @@ namespace LookAtAppVFile
                                 try
                                 {
                                     // {xxx} 
-                                    cp.classid = xC.ReadElementContentAsString();
+                                    cp.classid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -95,7 +95,7 @@ namespace LookAtAppVFile
                             case "APPV:CURRENTVERSIONPROGID":
                                 try
                                 {
-                                    cp.currentversionprogid = xC.ReadElementContentAsString();
+                                    cp.currentversionprogid = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -107,7 +107,7 @@ namespace LookAtAppVFile
                             case "APPV:INSERTABLEOBJECT":
                                 try
                                 {
-                                    cp.insertableobject = xC.ReadElementContentAsString();
+                                    cp.insertableobject = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -275,7 +275,7 @@ namespace LookAtAppVFile
                             case "APPV:NAME":
                                 try
                                 {
-                                    ca.name = xC.ReadElementContentAsString();
+                                    ca.name = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e )
                                 {
@@ -287,7 +287,7 @@ namespace LookAtAppVFile
                             case "APPV:RUNAS":
                                 try
                                 {
-                                    ca.runas = xC.ReadElementContentAsString();
+                                    ca.runas = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -483,7 +483,7 @@ namespace LookAtAppVFile
                             case "APPV:TYPELIBRARYID":
                                 try
                                 {
-                                    ctl.TypeLibraryId = xC.ReadElementContentAsString();
+                                    ctl.TypeLibraryId = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -524,7 +524,7 @@ namespace LookAtAppVFile
                             case "APPV:VERSIONNUMBER":
                                 try
                                 {
-                                    ctl.versionnumber = xC.ReadElementContentAsString();
+                                    ctl.versionnumber = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -685,7 +685,7 @@ namespace LookAtAppVFile
                             case "APPV:VERSIONNUMBER":
                                 try
                                 {
-                                    pv.versionnumber = xC.ReadElementContentAsString();
+                                    pv.versionnumber = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -697,7 +697,7 @@ namespace LookAtAppVFile
                             case "APPV:NAME":
                                 try
                                 {
-                                    pv.name = xC.ReadElementContentAsString();
+                                    pv.name = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -709,7 +709,7 @@ namespace LookAtAppVFile
                             case "APPV:FLAGS":
                                 try
                                 {
-                                    pv.flags = xC.ReadElementContentAsString();
+                                    pv.flags = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -721,7 +721,7 @@ namespace LookAtAppVFile
                             case "APPV:HELPDIRECTORY":
                                 try
                                 {
-                                    pv.helpdirectory = xC.ReadElementContentAsString();
+                                    pv.helpdirectory = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -888,7 +888,7 @@ namespace LookAtAppVFile
                             case "APPV:INDEX":
                                 try
                                 {
-                                    tvl.index = xC.ReadElementContentAsString();
+                                    tvl.index = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -900,7 +900,7 @@ namespace LookAtAppVFile
                             case "APPV:WIN32":
                                 try
                                 {
-                                    tvl.win32 = xC.ReadElementContentAsString();
+                                    tvl.win32 = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -912,7 +912,7 @@ namespace LookAtAppVFile
                             case "APPV:WIN64":
                                 try
                                 {
-                                    tvl.win64 = xC.ReadElementContentAsString();
+                                    tvl.win64 = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -995,7 +995,7 @@ namespace LookAtAppVFile
                                 {
                                     // This read has no try block, unlike the other fields. An
                                     // exception here leaves this method and goes to the caller.
-                                    df.Default = xC.ReadElementContentAsString();
+                                    df.Default = ReadElementContentToEndTag(xC);
                                 }
                                 break;
 
@@ -1165,7 +1165,7 @@ namespace LookAtAppVFile
                             case "APPV:INDEX":
                                 try
                                 {
-                                    cf.index = xC.ReadElementContentAsString();
+                                    cf.index = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -1177,7 +1177,7 @@ namespace LookAtAppVFile
                             case "APPV:VALUE":
                                 try
                                 {
-                                    cf.value = xC.ReadElementContentAsString();
+                                    cf.value = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -1256,7 +1256,7 @@ namespace LookAtAppVFile
                             case "APPV:DEFAULT":
                                 try
                                 {
-                                    ms.Default = xC.ReadElementContentAsString();
+                                    ms.Default = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {
@@ -1358,7 +1358,7 @@ namespace LookAtAppVFile
                             case "APPV:SERVER":
                                 try
                                 {
-                                    s.server = xC.ReadElementContentAsString();
+                                    s.server = ReadElementContentToEndTag(xC);
                                 }
                                 catch (Exception e)
                                 {

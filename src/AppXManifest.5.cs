@@ -39,17 +39,16 @@ namespace LookAtAppVFile
 
                             case "INDEX":
                             case "APPV:INDEX":
-                                // ReadElementContentAsString leaves the reader on the node after
-                                // the end tag. The loop's next Read then moves one node further,
-                                // so the node right after this element is never switched on. Every
-                                // other field read in this file follows the same pattern.
-                                try { comverb.Index = xC.ReadElementContentAsString(); }
+                                // ReadElementContentToEndTag leaves the reader on the end tag, so
+                                // the loop's next Read lands on the node right after this element.
+                                // Every other field read in this file follows the same pattern.
+                                try { comverb.Index = ReadElementContentToEndTag(xC); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.Verb.Index ERR=" + ex.Message); }
                                 break;
 
                             case "VALUE":
                             case "APPV:VALUE":
-                                try { comverb.Value = xC.ReadElementContentAsString(); }
+                                try { comverb.Value = ReadElementContentToEndTag(xC); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.Verb.Value ERR=" + ex.Message); }
                                 break;
 
@@ -175,13 +174,13 @@ namespace LookAtAppVFile
 
                             case "ASPECTVALUE":
                             case "APPV:ASPECTVALUE":
-                                try { comaspect.aspectvalue = xC.ReadElementContentAsString(); }
+                                try { comaspect.aspectvalue = ReadElementContentToEndTag(xC); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.x.AspectList.Aspect.AspectValue ERR=" + ex.Message); }
                                 break;
 
                             case "OLEMISC":
                             case "APPV:OLEMISC":
-                                try { comaspect.olemisc = xC.ReadElementContentAsString(); }
+                                try { comaspect.olemisc = ReadElementContentToEndTag(xC); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.x.AspectList.Aspect.OleMisc ERR=" + ex.Message); }
                                 break;
 
@@ -369,8 +368,8 @@ namespace LookAtAppVFile
                             case "APPV:NAME":
                                 // ReadInnerXml returns the element's content as raw markup, so
                                 // entities and any child tags come back unchanged rather than as
-                                // decoded text. It also moves the reader past the end tag.
-                                try { extension.Name = xC.ReadInnerXml(); }
+                                // decoded text. It leaves the reader on the end tag.
+                                try { extension.Name = ReadInnerXmlToEndTag(xC); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.X.EnableFullPageExtension ERR=" + ex.Message); }
                                 break;
 
@@ -430,13 +429,13 @@ namespace LookAtAppVFile
 
                             case "ID":
                             case "APPV:ID":
-                                try { comcategory.id = xC.ReadElementContentAsString(); }
+                                try { comcategory.id = ReadElementContentToEndTag(xC); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.x.ImplementedCategories.Category.Id ERR=" + ex.Message); }
                                 break;
 
                             case "NAME":
                             case "APPV:NAME":
-                                try { comcategory.name = xC.ReadElementContentAsString(); }
+                                try { comcategory.name = ReadElementContentToEndTag(xC); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.x.ImplementedCarigories.Category.Name ERR=" + ex.Message); }
                                 break;
 
@@ -567,13 +566,13 @@ namespace LookAtAppVFile
 
                             case "NAME":
                             case "APPV:NAME":
-                                try { acreference.name = xA.ReadElementContentAsString(); }
+                                try { acreference.name = ReadElementContentToEndTag(xA); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.Reference.Name ERR=" + ex.Message); }
                                 break;
 
                             case "PATH":
                             case "APPV:PATH":
-                                try { acreference.path = xA.ReadElementContentAsString(); }
+                                try { acreference.path = ReadElementContentToEndTag(xA); }
                                 catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.Reference.path ERR=" + ex.Message); }
                                 break;
 
@@ -706,20 +705,20 @@ namespace LookAtAppVFile
 
                                 case "NAME":
                                 case "APPV:NAME":
-                                    try { acapability.name = xA.ReadElementContentAsString(); }
+                                    try { acapability.name = ReadElementContentToEndTag(xA); }
                                     catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.Capabilities.Name ERR=" + ex.Message); }
                                     break;
 
                                 case "DESCRIPTION":
                                 case "APPV:DESCRIPTION":
-                                    try { acapability.descrption = xA.ReadElementContentAsString(); }
+                                    try { acapability.descrption = ReadElementContentToEndTag(xA); }
                                     catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.Capabilities.Description ERR=" + ex.Message); }
                                     break;
 
                                     
                                 case "EMAILSOFTWARECLIENT":
                                 case "APPV:EMAILSOFTWARECLIENT":
-                                    try { acapability.emailsoftwareclient = xA.ReadElementContentAsString(); }
+                                    try { acapability.emailsoftwareclient = ReadElementContentToEndTag(xA); }
                                     catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.Capabilities.EmailSoftwareClient ERR=" + ex.Message); }
                                     break;
 
@@ -886,13 +885,13 @@ namespace LookAtAppVFile
 
                                 case "EXTENSION":
                                 case "APPV:EXTENSION":
-                                    try { fa.extension = xA.ReadElementContentAsString(); }
+                                    try { fa.extension = ReadElementContentToEndTag(xA); }
                                     catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.FileAssociation.Extension ERR=" + ex.Message); }
                                     break;
 
                                 case "PROGID":
                                 case "APPV:PROGID":
-                                    try { fa.progid = xA.ReadElementContentAsString(); }
+                                    try { fa.progid = ReadElementContentToEndTag(xA); }
                                     catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.FileAssociation.Progid ERR=" + ex.Message); }
                                     break;
 
@@ -1009,13 +1008,13 @@ namespace LookAtAppVFile
 
                                 case "TYPE":
                                 case "APPV:TYPE":
-                                    try { ma.type = xA.ReadElementContentAsString(); }
+                                    try { ma.type = ReadElementContentToEndTag(xA); }
                                     catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.MimeAssociation.Type ERR=" + ex.Message); }
                                     break;
 
                                 case "PROGID":
                                 case "APPV:PROGID":
-                                    try { ma.progid = xA.ReadElementContentAsString(); }
+                                    try { ma.progid = ReadElementContentToEndTag(xA); }
                                     catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.MimeAssociation.Progid ERR=" + ex.Message); }
                                     break;
 

@@ -35,10 +35,10 @@ namespace LookAtAppVFile {
                                 // Each field has its own try, so a failing value is logged at
                                 // level 10 and the remaining fields are still read.
                                 try {
-                                    // ReadElementContentAsString moves the reader past the end tag
+                                    // ReadElementContentToEndTag leaves the reader on the end tag
                                     // of this element. It throws if the element holds child
                                     // elements, and that ends up in the catch below.
-                                    acUrlAssoc.scheme = xA.ReadElementContentAsString();
+                                    acUrlAssoc.scheme = ReadElementContentToEndTag(xA);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.UrlAssociation.Scheme ERR=" + e.Message);                                        
@@ -48,7 +48,7 @@ namespace LookAtAppVFile {
                             case "PROGID":
                             case "APPV:PROGID":
                                 try {
-                                    acUrlAssoc.progid = xA.ReadElementContentAsString();
+                                    acUrlAssoc.progid = ReadElementContentToEndTag(xA);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:ApplicationCapabilities.UrlAssociation.Progid ERR=" + e.Message);                                        
@@ -296,7 +296,7 @@ namespace LookAtAppVFile {
                             case "NAME":
                             case "APPV:NAME":
                                 try {
-                                    fta.fileextension.name = xF.ReadElementContentAsString();
+                                    fta.fileextension.name = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.Ext.Name ERR=" + e.Message);
@@ -306,7 +306,7 @@ namespace LookAtAppVFile {
                             case "PROGID":
                             case "APPV:PROGID":
                                 try {
-                                    fta.fileextension.progrid = xF.ReadElementContentAsString();
+                                    fta.fileextension.progrid = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.Ext.ProgId ERR=" + e.Message);
@@ -316,7 +316,7 @@ namespace LookAtAppVFile {
                             case "CONTENTTYPE":
                             case "APPV:CONTENTTYPE":
                                 try {
-                                    fta.fileextension.contenttype = xF.ReadElementContentAsString();
+                                    fta.fileextension.contenttype = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.Ext.ContentType ERR=" + e.Message);
@@ -326,7 +326,7 @@ namespace LookAtAppVFile {
                             case "PERCEIVEDTYPE":
                             case "APPV:PERCEIVEDTYPE":
                                 try {
-                                    fta.fileextension.perceivedtype = xF.ReadElementContentAsString();
+                                    fta.fileextension.perceivedtype = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.Ext.PerceivedType ERR=" + e.Message);
@@ -337,7 +337,7 @@ namespace LookAtAppVFile {
                             case "CLASSID":
                             case "APPV:CLASSID":
                                 try {
-                                    fta.fileextension.previewHandler.classid = xF.ReadElementContentAsString();
+                                    fta.fileextension.previewHandler.classid = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.Ext.PreviewHandler.ClassId ERR=" + e.Message);
@@ -357,7 +357,7 @@ namespace LookAtAppVFile {
                                 break;
                             
                             // ShellNew can hold child markup, so ReadInnerXml keeps the contents
-                            // as raw XML text. ReadElementContentAsString would throw on child
+                            // as raw XML text. ReadElementContentToEndTag would throw on child
                             // elements. Any failure is swallowed without logging, and fta.shellnew
                             // then keeps its previous value.
                             case "SHELLNEW":
@@ -367,7 +367,7 @@ namespace LookAtAppVFile {
                                     // so a failed read never leaves a partly filled ShellNew on
                                     // the association.
                                     AppVManifest.ShellNewFtaStyle sn = new AppVManifest.ShellNewFtaStyle();
-                                    sn.NullFile = xF.ReadInnerXml();
+                                    sn.NullFile = ReadInnerXmlToEndTag(xF);
                                     fta.shellnew = sn;
                                 }
                                 catch { }
@@ -380,7 +380,7 @@ namespace LookAtAppVFile {
                                     // Unlike ShellNew, this value is read as plain text, so child
                                     // elements make it throw. The empty catch leaves
                                     // fta.progidshellnew unchanged in that case.
-                                    psn.NullFile = xF.ReadElementContentAsString();
+                                    psn.NullFile = ReadElementContentToEndTag(xF);
                                     fta.progidshellnew = psn;
                                 }
                                 catch { }
@@ -431,7 +431,7 @@ namespace LookAtAppVFile {
                             case "NAME":
                             case "APPV:NAME":
                                 try {
-                                    fta.progid.name = xF.ReadElementContentAsString();
+                                    fta.progid.name = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.Name ERR=" + e.Message);
@@ -441,7 +441,7 @@ namespace LookAtAppVFile {
                             case "DESCRIPTION":
                             case "APPV:DESCRIPTION":
                                 try {
-                                    fta.progid.description = xF.ReadElementContentAsString();
+                                    fta.progid.description = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.Description ERR=" + e.Message);
@@ -451,7 +451,7 @@ namespace LookAtAppVFile {
                             case "DEFAULTICON":
                             case "APPV:DEFAULTICON":
                                 try {
-                                    fta.progid.defaulticon = xF.ReadElementContentAsString();
+                                    fta.progid.defaulticon = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.DefaultIcon ERR=" + e.Message);
@@ -477,7 +477,7 @@ namespace LookAtAppVFile {
                                     // EditFlags is stored as the text from the manifest and is not
                                     // converted to a number. For example, "65600" stays the string
                                     // "65600".
-                                    fta.progid.editflags = xF.ReadElementContentAsString();
+                                    fta.progid.editflags = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.EditFlags ERR=" + e.Message);
@@ -487,7 +487,7 @@ namespace LookAtAppVFile {
                             case "FRIENDLYTYPENAME":
                             case "APPV:FRIENDLYTYPENAME":
                                 try {
-                                    fta.progid.friendlytypename = xF.ReadElementContentAsString();
+                                    fta.progid.friendlytypename = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.FriendlyTypeName ERR=" + e.Message);
@@ -497,7 +497,7 @@ namespace LookAtAppVFile {
                             case "CURRENTVERSIONPROGID":
                             case "APPV:CURRENTVERSIONPROGID":
                                 try {
-                                    fta.progid.currentversionprogid = xF.ReadElementContentAsString();
+                                    fta.progid.currentversionprogid = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.CurrentVersionProgID ERR=" + e.Message);
@@ -507,7 +507,7 @@ namespace LookAtAppVFile {
                             case "APPUSERMODELID":
                             case "APPV:APPUSERMODELID":
                                 try {
-                                    fta.progid.appusermodelid = xF.ReadElementContentAsString();
+                                    fta.progid.appusermodelid = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.AppUserModelId ERR=" + e.Message);
@@ -517,7 +517,7 @@ namespace LookAtAppVFile {
                             case "INFOTIP":
                             case "APPV:INFOTIP":
                                 try {
-                                    fta.progid.infotip = xF.ReadElementContentAsString();
+                                    fta.progid.infotip = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.InfoTip ERR=" + e.Message);
@@ -527,7 +527,7 @@ namespace LookAtAppVFile {
                             case "BROWSERFLAGS":
                             case "APPV:BROWSERFLAGS":
                                 try {
-                                    fta.progid.browserflags = xF.ReadElementContentAsString();
+                                    fta.progid.browserflags = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.ProgId.BrowserFlags ERR=" + e.Message);
@@ -595,7 +595,7 @@ namespace LookAtAppVFile {
                             case "PROGID":
                             case "APPV:PROGID":
                                 try {
-                                    pId.progid = xF.ReadElementContentAsString();
+                                    pId.progid = ReadElementContentToEndTag(xF);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:FileTypeAssociation.Ext.OpenWithProgId.ProgId ERR=" + e.Message);
@@ -668,7 +668,7 @@ namespace LookAtAppVFile {
                             case "NAME":
                             case "APPV:NAME":
                                 try {
-                                    url.name = xU.ReadElementContentAsString();
+                                    url.name = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.Name ERR=" + e.Message);                                        
@@ -738,7 +738,7 @@ namespace LookAtAppVFile {
                             case "APPUSERMODELID":
                             case "APPV:APPUSERMODELID":
                                 try {
-                                    urlp.applicationurlprotocol.appusermodelid = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.appusermodelid = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.appusermodelid ERR=" + e.Message);                                        
@@ -748,7 +748,7 @@ namespace LookAtAppVFile {
                             case "DESCRIPTION":
                             case "APPV:DESCRIPTION":
                                 try {
-                                    urlp.applicationurlprotocol.description = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.description = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.Description ERR=" + e.Message);                                        
@@ -758,7 +758,7 @@ namespace LookAtAppVFile {
                             case "DEFAULTICON":
                             case "APPV:DEFAULTICON":
                                 try {
-                                    urlp.applicationurlprotocol.defaulticon = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.defaulticon = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.DefaultIcon ERR=" + e.Message);                                        
@@ -768,7 +768,7 @@ namespace LookAtAppVFile {
                             case "FRIENDLYTYPENAME":
                             case "APPV:FRIENDLYTYPENAME":
                                 try {
-                                    urlp.applicationurlprotocol.friendlytypename = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.friendlytypename = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.FriendlyTypeName ERR=" + e.Message);                                        
@@ -778,7 +778,7 @@ namespace LookAtAppVFile {
                             case "EDITFLAGS":
                             case "APPV:EDITFLAGS":
                                 try {
-                                    urlp.applicationurlprotocol.editflags = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.editflags = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.EditFlags ERR=" + e.Message);                                        
@@ -800,7 +800,7 @@ namespace LookAtAppVFile {
                             case "SHELLFOLDER":
                             case "APPV:SHELLFOLDER":
                                 try {
-                                    urlp.applicationurlprotocol.shellfolder = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.shellfolder = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.ShellFolder ERR=" + e.Message);                                        
@@ -810,7 +810,7 @@ namespace LookAtAppVFile {
                             case "SOURCEFILTER":
                             case "APPV:SOURCEFILTER":
                                 try {
-                                    urlp.applicationurlprotocol.sourcefilter = xU.ReadElementContentAsString();
+                                    urlp.applicationurlprotocol.sourcefilter = ReadElementContentToEndTag(xU);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:UrlProtocol.ApplicationUrlProtocol.SourceFiter ERR=" + e.Message);                                        
@@ -980,7 +980,7 @@ namespace LookAtAppVFile {
                             case "NAME":
                             case "APPV:NAME":
                                 try {
-                                    email.name = xE.ReadElementContentAsString();
+                                    email.name = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.Name ERR=" + e.Message);                                        
@@ -990,7 +990,7 @@ namespace LookAtAppVFile {
                             case "DESCRIPTION":
                             case "APPV:DESCRIPTION":
                                 try {
-                                    email.description = xE.ReadElementContentAsString();
+                                    email.description = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.Description ERR=" + e.Message);                                        
@@ -1000,7 +1000,7 @@ namespace LookAtAppVFile {
                             case "LOCALIZEDDESCRIPTION":
                             case "APPV:LOCALIZEDDESCRIPTION":
                                 try {
-                                    email.localizeddescription = xE.ReadElementContentAsString();
+                                    email.localizeddescription = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.LocalizedDescription ERR=" + e.Message);                                        
@@ -1010,7 +1010,7 @@ namespace LookAtAppVFile {
                             case "DEFAULTICON":
                             case "APPV:DEFAULTICON":
                                 try {
-                                    email.defaulticon = xE.ReadElementContentAsString();
+                                    email.defaulticon = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.DefaultIcon ERR=" + e.Message);                                        
@@ -1044,7 +1044,7 @@ namespace LookAtAppVFile {
                             case "MAPILIBRARY":
                             case "APPV:MAPILIBRARY":
                                 try {
-                                    email.mapilibrary = xE.ReadElementContentAsString();
+                                    email.mapilibrary = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.MapiLibrary ERR=" + e.Message);                                        
@@ -1054,7 +1054,7 @@ namespace LookAtAppVFile {
                             case "EXTENDEDMAPILIBRARY":
                             case "APPV:EXTENDEDMAPILIBRARY":
                                 try {
-                                    email.extendedmapilibrary = xE.ReadElementContentAsString();
+                                    email.extendedmapilibrary = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.ExtendedMapiLibrary ERR=" + e.Message);                                        
@@ -1143,7 +1143,7 @@ namespace LookAtAppVFile {
                             case "NAME":
                             case "APPV:NAME":
                                 try {
-                                    browser.name = xE.ReadElementContentAsString();
+                                    browser.name = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Browser.Name ERR=" + e.Message);                                        
@@ -1153,7 +1153,7 @@ namespace LookAtAppVFile {
                             case "DESCRIPTION":
                             case "APPV:DESCRIPTION":
                                 try {
-                                    browser.description = xE.ReadElementContentAsString();
+                                    browser.description = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Browser.Description ERR=" + e.Message);                                        
@@ -1163,7 +1163,7 @@ namespace LookAtAppVFile {
                             case "DEFAULTICON":
                             case "APPV:DEFAULTICON":
                                 try {
-                                    browser.defaulticon = xE.ReadElementContentAsString();
+                                    browser.defaulticon = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception e) {
                                     ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Browser.DefaultIcon ERR=" + e.Message);                                        

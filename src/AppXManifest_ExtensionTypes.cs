@@ -39,9 +39,9 @@ namespace LookAtAppVFile
                     {
                       AppVManifest.ShellExtension_Class sexCi = new AppVManifest.ShellExtension_Class();
                       sexCi.name = xC.GetAttribute("Name");
-                      // ReadElementString consumes the whole element, so the reader is already
-                      // past its end tag when the loop calls Read again.
-                      sexCi.value = xC.ReadElementString();
+                      // ReadElementContentToEndTag leaves the reader on the element's end tag,
+                      // so the loop's next Read moves past it.
+                      sexCi.value = ReadElementContentToEndTag(xC);
                       x.Add(sexCi);
                     }
                     catch { }
@@ -51,7 +51,7 @@ namespace LookAtAppVFile
                     try
                     {
                       AppVManifest.ShellExtension_Class sexC = new AppVManifest.ShellExtension_Class();
-                      sexC.value = xC.ReadElementString();
+                      sexC.value = ReadElementContentToEndTag(xC);
                       x.Add(sexC);
                     }
                     catch { }
@@ -104,7 +104,7 @@ namespace LookAtAppVFile
                 // original text. The known ones are then overwritten with one fixed spelling, so
                 // "APPV:TOOLBAND" and "toolband" both become "ToolBand".
                 x.subcategory = subcategory;
-                switch (subcategory.ToUpper())
+                switch (subcategory?.ToUpper())
                 {
                   case "BROWSERPLUGIN": continue;
                   case "APPV:BROWSERPLUGIN": continue;
@@ -128,7 +128,7 @@ namespace LookAtAppVFile
                       // The unparsed body is kept as text so an unknown subcategory still shows up
                       // in the model; a read failure is logged and the plugin is returned without
                       // it.
-                      string sType = xB.ReadInnerXml();
+                      string sType = ReadInnerXmlToEndTag(xB);
                       x.unknownsubcaretories.Add(sType);
                     }
                     catch (Exception xE)
@@ -249,9 +249,9 @@ namespace LookAtAppVFile
               case "APPV:TOOLBAND": continue;
               case "ID":
               case "APPV:ID":
-                // ReadElementContentAsString throws if the element holds child elements, and that
+                // ReadElementContentToEndTag throws if the element holds child elements, and that
                 // exception reaches the caller.
-                x.id = xB.ReadElementContentAsString();
+                x.id = ReadElementContentToEndTag(xB);
                 continue;
               case "LOCATION":
               case "APPV:LOCATION":
@@ -329,11 +329,11 @@ namespace LookAtAppVFile
                 continue;
               case "NAME":
               case "APPV:NAME":
-                x.name = xB.ReadElementContentAsString();
+                x.name = ReadElementContentToEndTag(xB);
                 continue;
               case "NOEXPLORERDWORD":
               case "APPV:NOEXPLORERDWORD":
-                x.noexplorerdword = xB.ReadElementContentAsString();
+                x.noexplorerdword = ReadElementContentToEndTag(xB);
                 continue;
             }
             Unknown4Debug(xB.Name);
@@ -369,11 +369,11 @@ namespace LookAtAppVFile
                 continue;
               case "NAME":
               case "APPV:NAME":
-                x.name = xB.ReadElementContentAsString();
+                x.name = ReadElementContentToEndTag(xB);
                 continue;
               case "NOEXPLORERDWORD":
               case "APPV:NOEXPLORERDWORD":
-                x.noexplorerdword = xB.ReadElementContentAsString();
+                x.noexplorerdword = ReadElementContentToEndTag(xB);
                 continue;
             }
             Unknown4Debug(xB.Name);
@@ -412,30 +412,30 @@ namespace LookAtAppVFile
               case "APPV1.1:FILE":
                 // Every File element adds one payload entry, so duplicates are kept in document
                 // order.
-                x.payloadfiles.Add(new AppVManifest.SxS_PayloadFile(xS.ReadInnerXml()));
+                x.payloadfiles.Add(new AppVManifest.SxS_PayloadFile(ReadInnerXmlToEndTag(xS)));
                 continue;
               case "APPV1.1:NAME":
-                // ReadInnerXml returns the markup inside the element, not just its text, so nested
+                // ReadInnerXmlToEndTag returns the markup inside the element, not just its text, so nested
                 // tags or entities are kept as written.
-                x.Name = xS.ReadInnerXml();
+                x.Name = ReadInnerXmlToEndTag(xS);
                 continue;
               case "APPV1.1:TYPE":
-                x.Type = xS.ReadInnerXml();
+                x.Type = ReadInnerXmlToEndTag(xS);
                 continue;
               case "APPV1.1:LANGUAGE":
-                x.Language = xS.ReadInnerXml();
+                x.Language = ReadInnerXmlToEndTag(xS);
                 continue;
               case "APPV1.1:PROCESSORARCHITECTURE":
-                x.ProcessorArchitecture = xS.ReadInnerXml();
+                x.ProcessorArchitecture = ReadInnerXmlToEndTag(xS);
                 continue;
               case "APPV1.1:VERSION":
-                x.Version = xS.ReadInnerXml();
+                x.Version = ReadInnerXmlToEndTag(xS);
                 continue;
               case "APPV1.1:PUBLICKEYTOKEN":
-                x.PublicKeyToken = xS.ReadInnerXml();
+                x.PublicKeyToken = ReadInnerXmlToEndTag(xS);
                 continue;
               case "APPV1.1:MANIFESTFILE":
-                x.ManifestFile = xS.ReadInnerXml();
+                x.ManifestFile = ReadInnerXmlToEndTag(xS);
                 continue;
             }
             Unknown4Debug(xS.Name);
@@ -453,13 +453,13 @@ namespace LookAtAppVFile
     }
 
     /// <summary>
-    /// Only variables after an Include element are recorded. The flag is never cleared, so any
-    /// Variable that comes before the first Include is skipped without a log entry, and every one
-    /// after it counts as an include.
+    /// Only variables after an Include or Delete element are recorded, each marked by the last of
+    /// the two seen. Any Variable that comes before the first of them is skipped without a log
+    /// entry.
     /// </summary>
     private void ParseEnvironmentVariables(XmlReader xO)
     {
-      bool vinclude = false;
+      bool? vinclude = null;
       while (xO.Read())
       {
         switch (xO.NodeType)
@@ -475,14 +475,18 @@ namespace LookAtAppVFile
               case "APPV:INCLUDE":
                 vinclude = true;
                 continue;
+              case "DELETE":
+              case "APPV:DELETE":
+                vinclude = false;
+                continue;
               case "VARIABLE":
               case "APPV:VARIABLE":
                 try
                 {
-                  if (vinclude)
+                  if (vinclude.HasValue)
                   {
                     AppVManifest.EnvironmentVariableIncludeChange ev = new AppVManifest.EnvironmentVariableIncludeChange();
-                    ev.isInclude = true;
+                    ev.isInclude = vinclude.Value;
                     // Name and Value come from attributes. A missing attribute leaves that field
                     // null and the entry is still added.
                     ev.name = xO.GetAttribute("Name");
@@ -562,32 +566,32 @@ namespace LookAtAppVFile
               case "APPV:NAME":
                 // Each field's read has its own try, so one bad value is logged at level 10 and
                 // the remaining fields are still read.
-                try { name = xD.ReadElementContentAsString(); }
+                try { name = ReadElementContentToEndTag(xD); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.Name ERR=" + xE1.Message); }
                 continue;
               case "CANACCEPTURL":
               case "APPV:CANACCEPTURL":
-                try { canAcceptURL = xD.ReadElementContentAsString(); }
+                try { canAcceptURL = ReadElementContentToEndTag(xD); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.CanCaptureUTL ERR=" + xE1.Message); }
                 continue;
               case "SAVEURL":
               case "APPV:SAVEURL":
-                try { saveURL = xD.ReadElementContentAsString(); }
+                try { saveURL = ReadElementContentToEndTag(xD); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.SaveURL ERR=" + xE1.Message); }
                 continue;
               case "APPLICATIONPATH":
               case "APPV:APPLICATIONPATH":
-                try { appPath = xD.ReadElementContentAsString(); }
+                try { appPath = ReadElementContentToEndTag(xD); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.ApplicationPath ERR=" + xE1.Message); }
                 continue;
               case "PATHENVIRONMENTVARIABLEPREFIX":
               case "APPV:PATHENVIRONMENTVARIABLEPREFIX":
-                try { pathEnvVar = xD.ReadElementContentAsString(); }
+                try { pathEnvVar = ReadElementContentToEndTag(xD); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.PATHEnvironmentVariablePrefix ERR=" + xE1.Message); }
                 continue;
               case "APPLICATIONID":
               case "APPV:APPLICATIONID":
-                try { appId = xD.ReadElementContentAsString(); }
+                try { appId = ReadElementContentToEndTag(xD); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.ApplicationId ERR=" + xE1.Message); }
                 continue;
             }
@@ -637,58 +641,58 @@ namespace LookAtAppVFile
               case "APPV:SHORTCUT": continue;
               case "FILE":
               case "APPV:FILE":
-                try { shortcut.file = xS.ReadElementContentAsString(); }
+                try { shortcut.file = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.File ERR=" + xE1.Message); }
                 continue;
               case "TARGET":
               case "APPV:TARGET":
-                try { shortcut.target = xS.ReadElementContentAsString(); }
+                try { shortcut.target = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Target ERR=" + xE1.Message); }
                 continue;
               case "ICON":
               case "APPV:ICON":
-                try { shortcut.icon = xS.ReadElementContentAsString(); }
+                try { shortcut.icon = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Icon ERR=" + xE1.Message); }
                 continue;
               case "ARGUMENTS":
               case "APPV:ARGUMENTS":
-                try { shortcut.arguments = xS.ReadElementContentAsString(); }
+                try { shortcut.arguments = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Arguments ERR=" + xE1.Message); }
                 continue;
               case "WORKINGDIRECTORY":
               case "APPV:WORKINGDIRECTORY":
-                try { shortcut.workingdirectory = xS.ReadElementContentAsString(); }
+                try { shortcut.workingdirectory = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.WorkingDirectory ERR=" + xE1.Message); }
                 continue;
               case "DESCRIPTION":
               case "APPV:DESCRIPTION":
-                try { shortcut.description = xS.ReadElementContentAsString(); }
+                try { shortcut.description = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Discription ERR=" + xE1.Message); }
                 continue;
               case "APPUSERMODELID":
               case "APPV:APPUSERMODELID":
-                try { shortcut.appusermodelid = xS.ReadElementContentAsString(); }
+                try { shortcut.appusermodelid = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.AppUserModelId ERR=" + xE1.Message); }
                 continue;
               case "SHOWCOMMAND":
               case "APPV:SHOWCOMMAND":
-                try { shortcut.showcommand = xS.ReadElementContentAsString(); }
+                try { shortcut.showcommand = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.AppUserModelId ERR=" + xE1.Message); }
                 continue;
               case "APPLICATIONID":
               case "APPV:APPLICATIONID":
-                try { shortcut.applicationid = xS.ReadElementContentAsString(); }
+                try { shortcut.applicationid = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.ApplicationId ERR=" + xE1.Message); }
                 continue;
               case "HOTKEY":
               case "APPV:HOTKEY":
-                try { shortcut.hotkey = xS.ReadElementContentAsString(); }
+                try { shortcut.hotkey = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Hotkey ERR=" + xE1.Message); }
                 continue;
               case "APPUSERMODELEXCLUDEFROMSHOWINNEWINSTALL":
               case "APPV:APPUSERMODELEXCLUDEFROMSHOWINNEWINSTALL":
                 // The field name is an abbreviation of the element name in the case labels above.
-                try { shortcut.aumefsini = xS.ReadElementContentAsString(); }
+                try { shortcut.aumefsini = ReadElementContentToEndTag(xS); }
                 catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.ReallyLongName ERR=" + xE1.Message); }
                 continue;
             }
@@ -710,7 +714,7 @@ namespace LookAtAppVFile
     }
     /// <summary>
     /// Each section sits in its own try, so a failure in x86, x64, ProgIds, TypeLibraries or AppIds
-    /// is logged or dropped and the other sections are still read.
+    /// is logged and the other sections are still read.
     /// </summary>
     private AppVManifest.ComObject ParseAComObject(XmlReader xC)
     {
@@ -770,7 +774,7 @@ namespace LookAtAppVFile
                     comO.TypeLibraries.Add(cseT);
                   }
                 }
-                catch { }
+                catch (Exception xE2) { ManifestDebugToLog(10, "AppXManifest:COM.TypeLibraries ERR=" + xE2.Message); }
                 continue;
               case "APPIDS":
               case "APPV:APPIDS":

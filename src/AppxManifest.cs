@@ -23,6 +23,25 @@ namespace LookAtAppVFile
         {
         }
 
+        // Reads an element's text as ReadElementContentAsString does, throwing on child elements,
+        // but leaves the reader on the element's end tag, so the parsing loop's next Read lands
+        // on the following sibling even where no whitespace lies between them.
+        private static string ReadElementContentToEndTag(XmlReader x)
+        {
+            if (x.IsEmptyElement) return "";
+            x.Read();
+            return x.ReadContentAsString();
+        }
+
+        // Reads an element's inner markup as ReadInnerXml does, but leaves the reader on the
+        // element's end tag, as ReadElementContentToEndTag does.
+        private static string ReadInnerXmlToEndTag(XmlReader x)
+        {
+            XmlReader xI = x.ReadSubtree();
+            xI.Read();
+            return xI.ReadInnerXml();
+        }
+
         public Manifest manifest = new Manifest();
 
         /// <summary>
@@ -107,9 +126,9 @@ namespace LookAtAppVFile
                                 case "APPV:EXTENSIONSCONFIGURATION":
                                     // Copied as raw inner XML rather than parsed, so nothing
                                     // inside ExtensionsConfiguration is checked or logged.
-                                    // ReadInnerXml also moves the reader past this element's end
+                                    // ReadInnerXmlToEndTag leaves the reader on this element's end
                                     // tag, so the outer loop resumes at the next sibling.
-                                    manifest.extensionsconfiguration.unknownInternal = xR.ReadInnerXml();
+                                    manifest.extensionsconfiguration.unknownInternal = ReadInnerXmlToEndTag(xR);
                                     break;
                                 case "ASSETINTELLIGENCEPROPERTIES":
                                 case "APPV:ASSETINTELLIGENCEPROPERTIES":
@@ -175,10 +194,9 @@ namespace LookAtAppVFile
                                     if (!xR.HasAttributes) break;
                                     string e = xR.GetAttribute("Category");
                                     // Category is read with GetAttribute, which returns null when
-                                    // the attribute is absent. The ToUpper call then throws, and
-                                    // the outer catch of this method ends the whole extensions
-                                    // pass, so every later extension is skipped as well.
-                                    switch (e.ToUpper()) // extensions, the most complicated part
+                                    // the attribute is absent. That extension then goes to the
+                                    // default branch, and the later extensions are still read.
+                                    switch (e?.ToUpper()) // extensions, the most complicated part
                                     {
                                         case "APPV.APPPATH":
                                             // The flag is set before parsing here, so a failing
@@ -237,9 +255,10 @@ namespace LookAtAppVFile
                                             break;
                                         case "APPV.ACTIVEX":
                                             // ActiveX entries are kept as raw inner XML and not
-                                            // parsed. ReadInnerXml advances past the element, so
-                                            // its children never reach this loop.
-                                            try { Extension_ActiveX eA = new Extension_ActiveX(); eA.innerxml = xR.ReadInnerXml(); manifest.extensions.ActiveXs.Add(eA); manifest.extensions.HasActiveXs = true; }
+                                            // parsed. ReadInnerXmlToEndTag leaves the reader on
+                                            // the element's end tag, so its children never reach
+                                            // this loop.
+                                            try { Extension_ActiveX eA = new Extension_ActiveX(); eA.innerxml = ReadInnerXmlToEndTag(xR); manifest.extensions.ActiveXs.Add(eA); manifest.extensions.HasActiveXs = true; }
                                             catch (Exception ex) { ManifestDebugToLog(11, "AppXManifest:ActiveX ERR=" + ex.Message); }
                                             break;
                                         case "APPV.BROWSERPLUGIN":
@@ -287,7 +306,7 @@ namespace LookAtAppVFile
         }
 
         /// <summary>
-        /// Each known child's text is read with ReadElementContentAsString, which throws when the
+        /// Each known child's text is read with ReadElementContentToEndTag, which throws when the
         /// element has child elements. That field is then logged and skipped.
         /// </summary>
         private void ParseProperties(XmlReader xP)
@@ -301,24 +320,24 @@ namespace LookAtAppVFile
                         {
                             case "PROPERTIES": break;
                             case "DISPLAYNAME":
-                                try { manifest.properties.DisplayName = xP.ReadElementContentAsString(); }
+                                try { manifest.properties.DisplayName = ReadElementContentToEndTag(xP); }
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Properties.DisplayName ERR=" + e.Message); }    
                                 break;
                             case "PUBLISHERDISPLAYNAME":
-                                try{ manifest.properties.PublisherDisplayName = xP.ReadElementContentAsString(); }
+                                try{ manifest.properties.PublisherDisplayName = ReadElementContentToEndTag(xP); }
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Properties.PublisherDisplayName ERR=" + e.Message); }    
                                 break;
                             case "DESCRIPTION":
-                                try { manifest.properties.Description = xP.ReadElementContentAsString(); }
+                                try { manifest.properties.Description = ReadElementContentToEndTag(xP); }
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Properties.Description ERR=" + e.Message); }    
                                 break;
                             case "LOGO":
-                                try { manifest.properties.Logo = xP.ReadElementContentAsString(); }
+                                try { manifest.properties.Logo = ReadElementContentToEndTag(xP); }
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Properties.Logo ERR=" + e.Message); }    
                                 break;
                             case "APPVPACKAGEDESCRIPTION":
                             case "APPV:APPVPACKAGEDESCRIPTION":
-                                try { manifest.properties.AppVPackageDescription = xP.ReadElementContentAsString(); }
+                                try { manifest.properties.AppVPackageDescription = ReadElementContentToEndTag(xP); }
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Properties.PackageDescription ERR=" + e.Message); }    
                                 break;
                             default:
@@ -409,11 +428,11 @@ namespace LookAtAppVFile
                             // The match includes the prefix, so "appv:OSMinVersion" falls into the
                             // default branch and is only logged.
                             case "OSMINVERSION":
-                                try { manifest.prerequisites.OsMinVersion = xP.ReadElementContentAsString(); }
+                                try { manifest.prerequisites.OsMinVersion = ReadElementContentToEndTag(xP); }
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Prerequisites.OsMinVersion ERR=" + e.Message); }
                                 break;
                             case "OSMAXVERSIONTESTED":
-                                try { manifest.prerequisites.OsMaxVersionTested = xP.ReadElementContentAsString();}
+                                try { manifest.prerequisites.OsMaxVersionTested = ReadElementContentToEndTag(xP);}
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Prerequisites.OsMaxVersionTested ERR=" + e.Message); }
                                 break;
                             case "TARGETOSES":
@@ -493,10 +512,10 @@ namespace LookAtAppVFile
                                 break;
                             case "TARGETOS":
                             case "APPV:TARGETOS":
-                                // ReadElementContentAsString moves the reader past the end tag.
+                                // ReadElementContentToEndTag leaves the reader on the end tag.
                                 // The next Read therefore lands on the following sibling, and the
                                 // element's text is not seen a second time by the Text branch.
-                                try { String val = xP.ReadElementContentAsString();  ParseThisOS(val); }
+                                try { String val = ReadElementContentToEndTag(xP);  ParseThisOS(val); }
                                 catch (Exception e) { ManifestDebugToLog(10, "AppXManifest:Prerequisites.TargetOS ERR=" + e.Message); }
                                 break;
                             default:
@@ -629,82 +648,82 @@ namespace LookAtAppVFile
                                 // Errors in these fields are ignored without logging. A failed
                                 // field keeps its previous value, which is null on a fresh
                                 // instance.
-                                try { manifest.AssetIntelligence.SoftwareCode = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.SoftwareCode = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "PRODUCTNAME":
                             case "APPV:PRODUCTNAME":
-                                try { manifest.AssetIntelligence.ProductName = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.ProductName = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "PRODUCTVERSION":
                             case "APPV:PRODUCTVERSION":
-                                try { manifest.AssetIntelligence.ProductVersion = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.ProductVersion = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "PUBLISHER":
                             case "APPV:PUBLISHER":
-                                try { manifest.AssetIntelligence.Publisher = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.Publisher = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "PRODUCTID":
                             case "APPV:PRODUCTID":
-                                try { manifest.AssetIntelligence.ProductID = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.ProductID = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "LANGUAGE":
                             case "APPV:LANGUAGE":
-                                try { manifest.AssetIntelligence.Language = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.Language = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "CHANNELCODE":
                             case "APPV:CHANNELCODE":
-                                try { manifest.AssetIntelligence.ChannelCode = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.ChannelCode = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "INSTALLDATE":
                             case "APPV:INSTALLDATE":
-                                try { manifest.AssetIntelligence.InstallDate = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.InstallDate = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "REGISTEREDUSER":
                             case "APPV:REGISTEREDUSER":
-                                try { manifest.AssetIntelligence.RegisteredUser = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.RegisteredUser = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "INSTALLEDLOCATION":
                             case "APPV:INSTALLEDLOCATION":
-                                try { manifest.AssetIntelligence.InstalledLocation = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.InstalledLocation = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "CM_DSLID":
                             case "APPV:CM_DSLID":
-                                try { manifest.AssetIntelligence.CM_DSLID = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.CM_DSLID = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "VERSIONMAJOR":
                             case "APPV:VERSIONMAJOR":
-                                try { manifest.AssetIntelligence.VersionMajor = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.VersionMajor = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "VERSIONMINOR":
                             case "APPV:VERSIONMINOR":
-                                try { manifest.AssetIntelligence.VersionMinor = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.VersionMinor = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "SERVICEPACK":
                             case "APPV:SERVICEPACK":
-                                try { manifest.AssetIntelligence.ServicePack = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.ServicePack = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "UPGRADECODE":
                             case "APPV:UPGRADECODE":
-                                try { manifest.AssetIntelligence.UpgradeCode = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.UpgradeCode = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             case "OSCOMPONENT":
                             case "APPV:OSCOMPONENT":
-                                try { manifest.AssetIntelligence.OsComponent = xA.ReadElementContentAsString(); }
+                                try { manifest.AssetIntelligence.OsComponent = ReadElementContentToEndTag(xA); }
                                 catch { }
                                 break;
                             default:

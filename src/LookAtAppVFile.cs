@@ -59,10 +59,10 @@ namespace LookAtAppVFile
                             case "APPV:ICONSVISIBLE":
                                 try
                                 {
-                                    // ReadElementContentAsString consumes the whole element
-                                    // including its end tag, so the reader already sits on the
-                                    // following node when the loop calls Read() again.
-                                    _ScInstallationInformation.iconvisible = xE.ReadElementContentAsString();
+                                    // ReadElementContentToEndTag leaves the reader on the
+                                    // element's end tag, so the loop's Read() moves on to the
+                                    // following node.
+                                    _ScInstallationInformation.iconvisible = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -75,7 +75,7 @@ namespace LookAtAppVFile
                             case "APPV:OEMSETTINGS":
                                 try
                                 {
-                                    _ScInstallationInformation.oemsettings = xE.ReadElementContentAsString();
+                                    _ScInstallationInformation.oemsettings = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -132,7 +132,7 @@ namespace LookAtAppVFile
                             case "APPV:REINSTALL":
                                 try
                                 {
-                                    _ScRegistrationCommands.reinstall = xE.ReadElementContentAsString();
+                                    _ScRegistrationCommands.reinstall = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -144,7 +144,7 @@ namespace LookAtAppVFile
                             case "APPV:HIDEICONS":
                                 try
                                 {
-                                    _ScRegistrationCommands.hideicons = xE.ReadElementContentAsString();
+                                    _ScRegistrationCommands.hideicons = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -156,7 +156,7 @@ namespace LookAtAppVFile
                             case "APPV:SHOWICONS":
                                 try
                                 {
-                                    _ScRegistrationCommands.showicons = xE.ReadElementContentAsString();
+                                    _ScRegistrationCommands.showicons = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -207,7 +207,7 @@ namespace LookAtAppVFile
                             case "APPV:APPLICATIONID":
                                 try
                                 {
-                                    _ScShellCommands.ApplicationId = xE.ReadElementContentAsString();
+                                    _ScShellCommands.ApplicationId = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -219,7 +219,7 @@ namespace LookAtAppVFile
                             case "APPV:OPEN":
                                 try
                                 {
-                                    _ScShellCommands.Open = xE.ReadElementContentAsString();
+                                    _ScShellCommands.Open = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -271,7 +271,7 @@ namespace LookAtAppVFile
                             case "APPV:DESCRIPTION":
                                 try
                                 {
-                                    _ScMailToProtocol.description = xE.ReadElementContentAsString();
+                                    _ScMailToProtocol.description = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -283,7 +283,7 @@ namespace LookAtAppVFile
                             case "APPV:EDITFLAGS":
                                 try
                                 {
-                                    _ScMailToProtocol.editflags = xE.ReadElementContentAsString();
+                                    _ScMailToProtocol.editflags = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -295,7 +295,7 @@ namespace LookAtAppVFile
                             case "APPV:DEFAULTICON":
                                 try
                                 {
-                                    _ScMailToProtocol.defaulticon = xE.ReadElementContentAsString();
+                                    _ScMailToProtocol.defaulticon = ReadElementContentToEndTag(xE);
                                 }
                                 catch (Exception ex)
                                 {
@@ -358,7 +358,7 @@ namespace LookAtAppVFile
                             case "APPV:DEFAULTCOMMAND":
                                 try
                                 {
-                                    _ShellCommandsFtaStyle.DefaultCommand = xS.ReadElementContentAsString();
+                                    _ShellCommandsFtaStyle.DefaultCommand = ReadElementContentToEndTag(xS);
                                 }
                                 catch (Exception ex)
                                 {
@@ -434,7 +434,7 @@ namespace LookAtAppVFile
                             case "APPV:APPLICATIONID":
                                 try
                                 {
-                                    _ShellCommandFtaStyle.applicationid = xS.ReadElementContentAsString();
+                                    _ShellCommandFtaStyle.applicationid = ReadElementContentToEndTag(xS);
                                 }
                                 catch (Exception ex)
                                 {
@@ -446,7 +446,7 @@ namespace LookAtAppVFile
                             case "APPV:NAME":
                                 try
                                 {
-                                    _ShellCommandFtaStyle.name = xS.ReadElementContentAsString();
+                                    _ShellCommandFtaStyle.name = ReadElementContentToEndTag(xS);
                                 }
                                 catch (Exception ex)
                                 {
@@ -458,7 +458,7 @@ namespace LookAtAppVFile
                             case "APPV:FRIENDLYNAME":
                                 try
                                 {
-                                    _ShellCommandFtaStyle.friendlyname = xS.ReadElementContentAsString();
+                                    _ShellCommandFtaStyle.friendlyname = ReadElementContentToEndTag(xS);
                                 }
                                 catch (Exception ex)
                                 {
@@ -470,7 +470,7 @@ namespace LookAtAppVFile
                             case "APPV:COMMANDLINE":
                                 try
                                 {
-                                    _ShellCommandFtaStyle.commandline = xS.ReadElementContentAsString();
+                                    _ShellCommandFtaStyle.commandline = ReadElementContentToEndTag(xS);
                                 }
                                 catch (Exception ex)
                                 {
@@ -496,7 +496,7 @@ namespace LookAtAppVFile
                             case "APPV:EXTENDED":
                                 try
                                 {
-                                    _ShellCommandFtaStyle.extended = xS.ReadElementContentAsString();
+                                    _ShellCommandFtaStyle.extended = ReadElementContentToEndTag(xS);
                                 }
                                 catch (Exception ex)
                                 {
@@ -547,7 +547,7 @@ namespace LookAtAppVFile
                             case "APPV:APPLICATION":
                                 try
                                 {
-                                    _DdeExec.application = xD.ReadElementContentAsString();
+                                    _DdeExec.application = ReadElementContentToEndTag(xD);
                                 }
                                 catch (Exception ex)
                                 {
@@ -559,7 +559,7 @@ namespace LookAtAppVFile
                             case "APPV:TOPIC":
                                 try
                                 {
-                                    _DdeExec.topic = xD.ReadElementContentAsString();
+                                    _DdeExec.topic = ReadElementContentToEndTag(xD);
                                 }
                                 catch (Exception ex)
                                 {
@@ -571,7 +571,7 @@ namespace LookAtAppVFile
                             case "APPV:DDECOMMAND":
                                 try
                                 {
-                                    _DdeExec.ddecommand = xD.ReadElementContentAsString();
+                                    _DdeExec.ddecommand = ReadElementContentToEndTag(xD);
                                 }
                                 catch (Exception ex)
                                 {
@@ -583,11 +583,11 @@ namespace LookAtAppVFile
                             case "APPV:IFEXEC":
                                 try
                                 {
-                                    _DdeExec.ifexec = xD.ReadElementContentAsString();
+                                    _DdeExec.ifexec = ReadElementContentToEndTag(xD);
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
-                                    _DdeExec.ifexec = " ";
+                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.DdeExec.IfExec ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -595,7 +595,7 @@ namespace LookAtAppVFile
                             case "APPV:NOACTIVATEHANDLER":
                                 try
                                 {
-                                    _DdeExec.noactivatehandler = xD.ReadElementContentAsString();
+                                    _DdeExec.noactivatehandler = ReadElementContentToEndTag(xD);
                                 }
                                 catch (Exception ex)
                                 {

@@ -1,6 +1,7 @@
 // Tests of the manifest parser's branches that the Open job's counts and the Manifest model rest on.
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using LookAtAppVFile;
 using LookAtAppVFile.AppVManifest;
 using Xunit;
@@ -116,6 +117,9 @@ public class ParserTests
     <Child>text</Child>
   </Unheard>
   <appv:Extensions>
+    <appv:Extension Category=""AppV.ShellExtension"">
+      <appv:ShellExtension Name=""handler"" />
+    </appv:Extension>
     <appv:Extension Category=""AppV.Fonts"">
       <appv:Fonts>
         <appv:Font Path=""a.ttf"" />
@@ -124,6 +128,98 @@ public class ParserTests
   </appv:Extensions>");
 
         Assert.Equal("Sample", manifest.properties.DisplayName);
+        Assert.Single(Assert.Single(manifest.extensions.ShellExtensions).unknowntypehandlers);
         Assert.Equal("a.ttf", Assert.Single(manifest.extensions.FontList).path);
+    }
+
+    [Fact]
+    public void AManifestWithNoSpaceBetweenItsElementsLosesNoSibling()
+    {
+        Manifest manifest = Parse(Regex.Replace(@"  <Properties>
+    <DisplayName>Sample</DisplayName>
+    <PublisherDisplayName>Maker</PublisherDisplayName>
+  </Properties>
+  <Prerequisites>
+    <TargetOSes>
+      <TargetOS>WindowsClient_6.1_x64</TargetOS>
+      <TargetOS>WindowsClient_6.2_x64</TargetOS>
+    </TargetOSes>
+  </Prerequisites>
+  <appv:ExtensionsConfiguration>
+    <appv:Subsystems />
+  </appv:ExtensionsConfiguration>
+  <Applications>
+    <Application Id=""app"">
+      <Target>app.exe</Target>
+      <VisualElements>
+        <Name>App</Name>
+        <Version>1.0</Version>
+      </VisualElements>
+    </Application>
+  </Applications>
+  <appv:Extensions>
+    <appv:Extension Category=""AppV.COM"">
+      <appv:COM>
+        <appv:x64>
+          <appv:Class>
+            <appv:ClassId>{C}</appv:ClassId>
+            <appv:Name>Cls</appv:Name>
+            <appv:InprocServer>
+              <appv:Library>c.dll</appv:Library>
+              <appv:ThreadingModel>Both</appv:ThreadingModel>
+            </appv:InprocServer>
+          </appv:Class>
+          <appv:Interfaces>
+            <appv:Interface>
+              <appv:InterfaceId>{I}</appv:InterfaceId>
+              <appv:Description>Itf</appv:Description>
+              <appv:NumMethods>3</appv:NumMethods>
+            </appv:Interface>
+          </appv:Interfaces>
+        </appv:x64>
+        <appv:ProgIds>
+          <appv:ProgId>
+            <appv:Name>Sample.Prog</appv:Name>
+            <appv:Description>Prog</appv:Description>
+          </appv:ProgId>
+        </appv:ProgIds>
+      </appv:COM>
+    </appv:Extension>
+    <appv:Extension Category=""AppV.SoftwareClient"">
+      <appv:SoftwareClients>
+        <appv:EMail>
+          <appv:InstallationInformation>
+            <appv:IconsVisible>1</appv:IconsVisible>
+            <appv:OEMSettings>oem</appv:OEMSettings>
+          </appv:InstallationInformation>
+        </appv:EMail>
+      </appv:SoftwareClients>
+    </appv:Extension>
+  </appv:Extensions>", @">\s+<", "><"));
+
+        Assert.Equal("Maker", manifest.properties.PublisherDisplayName);
+        Assert.True(manifest.prerequisites.targetOsList.targetsX64.Windows7);
+        Assert.True(manifest.prerequisites.targetOsList.targetsX64.Windows8);
+        Assert.Contains("Subsystems", manifest.extensionsconfiguration.unknownInternal);
+        Application app = Assert.Single(manifest.Applications);
+        Assert.Equal("app.exe", app.target);
+        Assert.Equal("App", app.visualelements.name);
+        Assert.Equal("1.0", app.visualelements.version);
+        ComObject com = Assert.Single(manifest.extensions.ComObjectlist);
+        ComClass cls = Assert.Single(com.typex64.comclasslist);
+        Assert.Equal("{C}", cls.classid);
+        Assert.Equal("Cls", cls.name);
+        Assert.Equal("c.dll", cls.inprocserver.library);
+        Assert.Equal("Both", cls.inprocserver.threadingmodel);
+        ComInterface itf = Assert.Single(com.typex64.cominterfacelist);
+        Assert.Equal("{I}", itf.interfaceid);
+        Assert.Equal("Itf", itf.description);
+        Assert.Equal(3, itf.nummethods);
+        ComProgId progId = Assert.Single(com.ProgIdList);
+        Assert.Equal("Sample.Prog", progId.name);
+        Assert.Equal("Prog", progId.description);
+        ScInstallationInformation info = Assert.Single(manifest.extensions.SoftwareClientList).Email.InstallationInformation;
+        Assert.Equal("1", info.iconvisible);
+        Assert.Equal("oem", info.oemsettings);
     }
 }
