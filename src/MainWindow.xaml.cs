@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 
 namespace LookAtAppVFile
 {
@@ -55,12 +56,21 @@ namespace LookAtAppVFile
             if (System.IO.File.Exists(filename))
             {
                 // The archive stays open until the end of the handler, because the manifest and
-                // metadata streams are read from it further down.
-                using (ZipFile zipFile = new ZipFile(filename))
+                // metadata streams are read from it further down. A file that is not a zip archive
+                // is reported and nothing else is done.
+                ZipFile zipFile;
+                try { zipFile = new ZipFile(filename); }
+                catch (Exception ex) { MessageBox.Show(ex.Message, "Open"); return; }
+                using (zipFile)
                 {
                     ImportantCollection currImp;
                     int inx;
                     ZipEntry ze;
+
+                    // The last file's figures are cleared first, so a part or count that this file
+                    // lacks shows empty rather than the last file's value.
+                    foreach (System.Windows.Controls.TextBlock tb in AV_Canvas1.Children.OfType<System.Windows.Controls.TextBlock>())
+                        if (tb.Name.StartsWith("AV_")) { tb.Text = ""; tb.ToolTip = null; }
 
                     // Do overal stuff
                     AV_FileSize.Text = zipFile.Get_OverallFileSize().ToString("N0");
@@ -149,8 +159,7 @@ namespace LookAtAppVFile
                     // Produce XML manifest stats
                     inx = zipFile.FindEntry("AppXManifest.xml", true);
                     // The manifest counts are filled in only when the entry exists and its
-                    // compression method can be read. If not, the count fields keep whatever an
-                    // earlier file put there.
+                    // compression method can be read. If not, the count fields stay empty.
                     if (inx >= 0)
                     {
                         ze = zipFile[inx];
@@ -302,16 +311,16 @@ namespace LookAtAppVFile
                         switch (ed1)
                         {
                             case 1:
-                                // Tag 1 is the Zip64 extended-information record. Its payload is
-                                // read here as three 8-byte values at offsets 4, 12 and 20 after
-                                // the header, so these reads need a payload of at least 24 bytes.
-                                UInt64 v1 = System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 4);
-                                UInt64 v2 = System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 12);
-                                UInt64 v3 = System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 20);
+                                // Tag 1 is the Zip64 extended-information record. Its payload holds
+                                // up to three 8-byte values at offsets 4, 12 and 20 after the
+                                // header, and each is read only when the payload reaches it.
                                 imps.ExtraData += ":";
-                                imps.ExtraData += " Uncompsz=" + v1.ToString();
-                                imps.ExtraData += " Compsz=" + v2.ToString();
-                                imps.ExtraData += " Offset=" + v3.ToString();
+                                if (ed2 >= 8)
+                                    imps.ExtraData += " Uncompsz=" + System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 4).ToString();
+                                if (ed2 >= 16)
+                                    imps.ExtraData += " Compsz=" + System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 12).ToString();
+                                if (ed2 >= 24)
+                                    imps.ExtraData += " Offset=" + System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 20).ToString();
                                 // A payload of 28 bytes adds a 4-byte disk number after the three
                                 // 8-byte values, at header offset 28.
                                 if (ed2 > 24)
