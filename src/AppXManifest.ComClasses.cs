@@ -126,7 +126,7 @@ namespace LookAtAppVFile
                     default:
                         // Anything else, such as comments, text outside known leaf elements, or
                         // CDATA, is recorded by node type for diagnosis and otherwise ignored.
-                        Unknown4DebugType(((object)xC.NodeType).ToString());
+                        Unknown4DebugType(xC.NodeType.ToString());
                         break;
                 }
             }
@@ -220,7 +220,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xC.NodeType).ToString());
+                        Unknown4DebugType(xC.NodeType.ToString());
                         break;
                 }
             }
@@ -645,7 +645,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xC.NodeType).ToString());
+                        Unknown4DebugType(xC.NodeType.ToString());
                         break;
                 }
             }
@@ -755,7 +755,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xI.NodeType).ToString());
+                        Unknown4DebugType(xI.NodeType.ToString());
                         break;
 
                 }
@@ -827,7 +827,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xI.NodeType).ToString());
+                        Unknown4DebugType(xI.NodeType.ToString());
                         break;
 
                 }
@@ -900,7 +900,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xC.NodeType).ToString());
+                        Unknown4DebugType(xC.NodeType.ToString());
                         break;
                 }
             }
@@ -966,7 +966,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xC.NodeType).ToString());
+                        Unknown4DebugType(xC.NodeType.ToString());
                         break;
                 }
             }
@@ -1098,7 +1098,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xC.NodeType).ToString());
+                        Unknown4DebugType(xC.NodeType.ToString());
                         break;
                 }
             }
@@ -1163,7 +1163,7 @@ namespace LookAtAppVFile
                         break;
 
                     default:
-                        Unknown4DebugType(((object)xC.NodeType).ToString());
+                        Unknown4DebugType(xC.NodeType.ToString());
                         break;
                 }
             }

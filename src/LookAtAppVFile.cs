@@ -51,7 +51,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.InsInfo.RegCmds ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.InsInfo.RegCmds ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -66,7 +66,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Email.InsInfo.IconVisible ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.InsInfo.IconVisible ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -79,7 +79,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Email.InsInfo.OemSettings ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Email.InsInfo.OemSettings ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -87,7 +87,7 @@ namespace LookAtAppVFile
                             // to read its children as if they were siblings.
                             default:
                                 Unknown4Debug(xE.Name);
-                                ManifestDebugToLog(0xb, "AppXManifest:SoftwareClients.Email.InsInfo Unknown element=" + xE.Name);
+                                ManifestDebugToLog(11, "AppXManifest:SoftwareClients.Email.InsInfo Unknown element=" + xE.Name);
                                 break;
                         }
                         // Both continue and break only end this switch pass; the while loop then
@@ -136,7 +136,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Rc.ReInstall ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Rc.ReInstall ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -148,7 +148,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Rc.HideIcons ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Rc.HideIcons ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -160,13 +160,13 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Rc.ShowIcons ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Rc.ShowIcons ERR=" + ex.Message);
                                 }
                                 break;
                                 
                             default:
                                 Unknown4Debug(xE.Name);
-                                ManifestDebugToLog(0xb, "AppXManifest:SoctwareClients.RC Unknown element=" + xE.Name);
+                                ManifestDebugToLog(11, "AppXManifest:SoctwareClients.RC Unknown element=" + xE.Name);
                                 break;
                         }
                         continue;
@@ -211,7 +211,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Sc.ApplicationId ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Sc.ApplicationId ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -223,13 +223,13 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Sc.Open ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Sc.Open ERR=" + ex.Message);
                                 }
                                 break;
                                 
                             default:
                                 Unknown4Debug(xE.Name);
-                                ManifestDebugToLog(0xb, "AppXManifest:SoftwareClients.Sc.ApplicationId Unknown element=" + xE.Name);
+                                ManifestDebugToLog(11, "AppXManifest:SoftwareClients.Sc.ApplicationId Unknown element=" + xE.Name);
                                 break;
                         }
                         continue;
@@ -275,7 +275,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Mt.Description ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Mt.Description ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -287,7 +287,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Mt.EditFlags ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Mt.EditFlags ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -299,7 +299,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Mt.DefaultIcons ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Mt.DefaultIcons ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -311,13 +311,13 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:SoftwareClient.Mt.DefaultIcons ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:SoftwareClient.Mt.DefaultIcons ERR=" + ex.Message);
                                 }
                                 break;
                                 
                             default:
                                 Unknown4Debug(xE.Name);
-                                ManifestDebugToLog(0xb, "AppXManifest:SoftwareClients.Mt Unknown element=" + xE.Name);
+                                ManifestDebugToLog(11, "AppXManifest:SoftwareClients.Mt Unknown element=" + xE.Name);
                                 break;
                         }
                         continue;
@@ -362,7 +362,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:ShellCommand.DefaultCommand ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:ShellCommand.DefaultCommand ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -385,13 +385,13 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:ShellCommand ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:ShellCommand ERR=" + ex.Message);
                                 }
                                 break;
                                 
                             default:
                                 Unknown4Debug(xS.Name);
-                                ManifestDebugToLog(0xb, "AppXManifest:ShellCommands Unknown element=" + xS.Name);
+                                ManifestDebugToLog(11, "AppXManifest:ShellCommands Unknown element=" + xS.Name);
                                 break;
                         }
                         continue;
@@ -438,7 +438,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.ApplciationId ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.ApplciationId ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -450,7 +450,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.Name ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.Name ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -462,7 +462,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.FriendlyName ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.FriendlyName ERR=" + ex.Message);
                                 }
                                 break;
 
@@ -474,7 +474,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.Commandline ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.Commandline ERR=" + ex.Message);
                                 }
                                 break;
 
@@ -488,7 +488,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.DdeExec ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.DdeExec ERR=" + ex.Message);
                                 }
                                 break;
 
@@ -500,13 +500,13 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.Extended ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.Extended ERR=" + ex.Message);
                                 }
                                 break;
 
                             default:
                                 Unknown4Debug(xS.Name);
-                                ManifestDebugToLog(0xb, "AppXManifest:ShellCommand Unknown element=" + xS.Name);
+                                ManifestDebugToLog(11, "AppXManifest:ShellCommand Unknown element=" + xS.Name);
                                 break;
                         }
                         continue;
@@ -551,7 +551,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.DdeExec.Applciation ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.DdeExec.Applciation ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -563,7 +563,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.DdeExec.topic ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.DdeExec.topic ERR=" + ex.Message);
                                 }
                                 break;
 
@@ -575,7 +575,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.DdeExec.ddecommand ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.DdeExec.ddecommand ERR=" + ex.Message);
                                 }
                                 break;
 
@@ -587,7 +587,7 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.DdeExec.IfExec ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.DdeExec.IfExec ERR=" + ex.Message);
                                 }
                                 break;
                                 
@@ -599,13 +599,13 @@ namespace LookAtAppVFile
                                 }
                                 catch (Exception ex)
                                 {
-                                    ManifestDebugToLog(0xa, "AppXManifest:Shellcommand.DdeExec.NoActivateHangler ERR=" + ex.Message);
+                                    ManifestDebugToLog(10, "AppXManifest:Shellcommand.DdeExec.NoActivateHangler ERR=" + ex.Message);
                                 }
                                 break;
                                 
                             default:
                                 Unknown4Debug(xD.Name);
-                                ManifestDebugToLog(0xb, "AppXManifest:ShellCommand.DdeExec Unknown element=" + xD.Name);
+                                ManifestDebugToLog(11, "AppXManifest:ShellCommand.DdeExec Unknown element=" + xD.Name);
                                 break;
                         }
                         continue;

@@ -301,8 +301,8 @@ namespace LookAtAppVFile
                     // values, tag then payload length, so byte 0x34 then 0x12 reads as 0x1234. The
                     // header reads do not check that four bytes remain, so a record cut short near
                     // the end of the array throws IndexOutOfRangeException.
-                    int ed1 = (int)((int)ze.ExtraData[inx4] + (int)ze.ExtraData[inx4 + 1] * 256);
-                    int ed2 = (int)((int)ze.ExtraData[inx4 + 2] + (int)ze.ExtraData[inx4 + 3] * 256);
+                    int ed1 = ze.ExtraData[inx4] + ze.ExtraData[inx4 + 1] * 256;
+                    int ed2 = ze.ExtraData[inx4 + 2] + ze.ExtraData[inx4 + 3] * 256;
                     imps.ExtraData += ed1.ToString("X") + "[" + ed2.ToString("X") + "]";
                     // A record with a zero-length payload shows only its tag and length, such as
                     // "9[0]".
