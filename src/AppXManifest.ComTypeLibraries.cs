@@ -194,11 +194,9 @@ namespace LookAtAppVFile
                             case "APPV:APPID":
                                 try
                                 {
-                                    // This new instance is replaced at once by the parser's
-                                    // result. The null check matters only if that parser returns
-                                    // null, and the one shown always returns an object.
-                                    ComAppId ca = new ComAppId();
-                                    ca = ParseAComAppId(xC.ReadSubtree());
+                                    // The null check matters only if ParseAComAppId returns
+                                    // null, and it always returns an object.
+                                    ComAppId ca = ParseAComAppId(xC.ReadSubtree());
                                     if (ca != null)
                                     {
                                         cal.Add(ca);

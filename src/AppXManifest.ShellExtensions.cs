@@ -507,9 +507,7 @@ namespace LookAtAppVFile
                                             // the outer reader sits on the element's end tag, so
                                             // the loop continues after it. A parse error is logged
                                             // and the handler is not added.
-                                            AppVManifest.ShellExtension_ColumnHandler ch2 = ParseAColumnHandler(xS.ReadSubtree());
-
-                                            s.columnhandlers.Add(ch2);
+                                            s.columnhandlers.Add(ParseAColumnHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -520,9 +518,7 @@ namespace LookAtAppVFile
 		                            case "APPV.COLUMNHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_ColumnHandler ch3 = ParseAColumnHandler(xS.ReadSubtree());
-
-                                            s.columnhandlers.Add(ch3);
+                                            s.columnhandlers.Add(ParseAColumnHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -534,9 +530,7 @@ namespace LookAtAppVFile
 		                            case "CONTEXTMENUHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_ContextMenuHandler ch4 = ParseAContextMenuHandler(xS.ReadSubtree());
-
-                                            s.contextmenuhandlers.Add(ch4);
+                                            s.contextmenuhandlers.Add(ParseAContextMenuHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -547,9 +541,7 @@ namespace LookAtAppVFile
 		                            case "APPV.CONTEXTMENUHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_ContextMenuHandler ch5 = ParseAContextMenuHandler(xS.ReadSubtree());
-
-                                            s.contextmenuhandlers.Add(ch5);
+                                            s.contextmenuhandlers.Add(ParseAContextMenuHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -560,9 +552,7 @@ namespace LookAtAppVFile
 		                            case "DATAOBJECTHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_DataObjectHandler ch4 = ParseADataObjectHandler(xS.ReadSubtree());
-
-                                            s.dataobjecthandlers.Add(ch4);
+                                            s.dataobjecthandlers.Add(ParseADataObjectHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -573,9 +563,7 @@ namespace LookAtAppVFile
 		                            case "APPV.DATAOBJECTHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_DataObjectHandler ch5 = ParseADataObjectHandler(xS.ReadSubtree());
-
-                                            s.dataobjecthandlers.Add(ch5);
+                                            s.dataobjecthandlers.Add(ParseADataObjectHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -587,9 +575,7 @@ namespace LookAtAppVFile
 		                            case "DRAGANDDROPHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_DragAndDropHandler ch4 = ParseADragAndDropHandler(xS.ReadSubtree());
-
-                                            s.draganddrophandlers.Add(ch4);
+                                            s.draganddrophandlers.Add(ParseADragAndDropHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -600,9 +586,7 @@ namespace LookAtAppVFile
 		                            case "APPV.DRAGANDDROPHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_DragAndDropHandler ch5 = ParseADragAndDropHandler(xS.ReadSubtree());
-
-                                            s.draganddrophandlers.Add(ch5);
+                                            s.draganddrophandlers.Add(ParseADragAndDropHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -614,9 +598,7 @@ namespace LookAtAppVFile
 		                            case "DROPTARGETHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_DropTargetHandler ch8 = ParseADropTargetHandler(xS.ReadSubtree());
-
-                                            s.droptargethandlers.Add(ch8);
+                                            s.droptargethandlers.Add(ParseADropTargetHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -627,9 +609,7 @@ namespace LookAtAppVFile
 		                            case "APPV.DROPTARGETHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_DropTargetHandler ch9 = ParseADropTargetHandler(xS.ReadSubtree());
-
-                                            s.droptargethandlers.Add(ch9);
+                                            s.droptargethandlers.Add(ParseADropTargetHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -641,9 +621,7 @@ namespace LookAtAppVFile
 		                            case "IMAGEHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_ImageHandler ch6 = ParseAnImageHandler(xS.ReadSubtree());
-
-                                            s.imagehandlers.Add(ch6);
+                                            s.imagehandlers.Add(ParseAnImageHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -654,9 +632,7 @@ namespace LookAtAppVFile
 		                            case "APPV.IMAGEHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_ImageHandler ch7 = ParseAnImageHandler(xS.ReadSubtree());
-
-                                            s.imagehandlers.Add(ch7);
+                                            s.imagehandlers.Add(ParseAnImageHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -668,9 +644,7 @@ namespace LookAtAppVFile
 		                            case "INFOTIPHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_InfoTipHandler ch10 = ParseAInfoTipHandler(xS.ReadSubtree());
-
-                                            s.infotiphandlers.Add(ch10);
+                                            s.infotiphandlers.Add(ParseAInfoTipHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -681,9 +655,7 @@ namespace LookAtAppVFile
 		                            case "APPV.INFOTIPHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_InfoTipHandler ch11 = ParseAInfoTipHandler(xS.ReadSubtree());
-
-                                            s.infotiphandlers.Add(ch11);
+                                            s.infotiphandlers.Add(ParseAInfoTipHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -695,9 +667,7 @@ namespace LookAtAppVFile
 		                            case "PROPERTYSHEETHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_PropertySheetHandler ch12 = ParseAPropertySheetHandler(xS.ReadSubtree());
-
-                                            s.propertysheethandlers.Add(ch12);
+                                            s.propertysheethandlers.Add(ParseAPropertySheetHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {
@@ -708,9 +678,7 @@ namespace LookAtAppVFile
 		                            case "APPV.PROPERTYSHEETHANDLER":
                                         try
                                         {
-                                            AppVManifest.ShellExtension_PropertySheetHandler ch13 = ParseAPropertySheetHandler(xS.ReadSubtree());
-
-                                            s.propertysheethandlers.Add(ch13);
+                                            s.propertysheethandlers.Add(ParseAPropertySheetHandler(xS.ReadSubtree()));
                                         }
 		                                catch (Exception e)
                                         {

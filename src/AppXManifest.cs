@@ -528,8 +528,7 @@ namespace LookAtAppVFile
                         // This branch handles text that was not consumed by a TargetOS element,
                         // for example text directly inside TargetOSes. That text is treated as an
                         // OS name too.
-                        string val0 = xP.ReadContentAsString();
-                        ParseThisOS(val0);
+                        ParseThisOS(xP.ReadContentAsString());
                         break;
                     case XmlNodeType.CDATA: break;
                     case XmlNodeType.EntityReference: break;

@@ -324,11 +324,7 @@ namespace LookAtAppVFile
                                 // A payload of 28 bytes adds a 4-byte disk number after the three
                                 // 8-byte values, at header offset 28.
                                 if (ed2 > 24)
-                                {
-                                    // No sizeo of 8
-                                    UInt32 v4 = System.BitConverter.ToUInt32(ze.ExtraData, inx4 + 28);
-                                    imps.ExtraData += " disknum=" + v4.ToString();
-                                }
+                                    imps.ExtraData += " disknum=" + System.BitConverter.ToUInt32(ze.ExtraData, inx4 + 28).ToString();
                                 break;
                             default:
                                 // Every other tag is shown as its raw payload bytes in hex,
