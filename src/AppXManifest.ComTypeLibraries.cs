@@ -392,9 +392,9 @@ namespace LookAtAppVFile
                             case "APPV:TYPELIBRARY":
                                 try
                                 {
-                                    // A null result would be skipped, but the parser shown always
-                                    // returns an object, so every entry that parses without error
-                                    // is added.
+                                    // A null result would be skipped, but ParseAnComTypeLibrary
+                                    // always returns an object, so every entry that parses without
+                                    // error is added.
                                     ComTypeLibrary ptl = ParseAnComTypeLibrary(xC.ReadSubtree());
                                     if (ptl != null)
                                     {
@@ -1095,8 +1095,8 @@ namespace LookAtAppVFile
                                 try
                                 {
                                     ComFormat cf = ParseAComFormat(xC.ReadSubtree());
-                                    // Every parsed Format is added without a null check. The
-                                    // parser shown always returns an object, so an element with no
+                                    // Every parsed Format is added without a null check.
+                                    // ParseAComFormat always returns an object, so an element with no
                                     // Index or Value still adds an entry with those fields unset.
                                     cfl.Add(cf);
                                 }
@@ -1266,9 +1266,8 @@ namespace LookAtAppVFile
                             case "APPV:ASPECTLIST":
                                 try
                                 {
-                                    // The parser named here is not among those shown. The code
-                                    // relies on it returning a non-null list, because Count is
-                                    // read on the result without a check.
+                                    // ParseComAspectLists always returns a list, never null, so
+                                    // Count is read on the result without a check.
                                     List<ComAspect> l = ParseComAspectLists(xC.ReadSubtree());
                                     // AspectList is created only when there is at least one
                                     // aspect, so an empty AspectList element leaves the field
@@ -1458,8 +1457,8 @@ namespace LookAtAppVFile
                                 try
                                 {
                                     ComVerb cv = ParseAComVerb(xC.ReadSubtree());
-                                    // The parser called above is not among those shown. Whatever
-                                    // it returns is added as is, with no null check.
+                                    // ParseAComVerb always returns an object, which is added as
+                                    // is, with no null check.
                                     cvl.Add(cv);
                                 }
                                 catch (Exception e)
