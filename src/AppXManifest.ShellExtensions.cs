@@ -287,7 +287,7 @@ namespace LookAtAppVFile
 
 		                    case "SERVICE":
 		                    case "APPV:SERVICE":
-                                AppVManifest.Service s2=null;
+                                AppVManifest.Service service=null;
                                 
                                 try
                                 {
@@ -296,39 +296,39 @@ namespace LookAtAppVFile
                                     // drop the others. Absent attributes are left null.
                                     if (xS.HasAttributes)
                                     {
-                                        s2 = new AppVManifest.Service();
+                                        service = new AppVManifest.Service();
 
-                                        try { s2.name = xS.GetAttribute("Name"); } catch { };
-                                        try { s2.displayname = xS.GetAttribute("DisplayName"); } catch { };
-                                        try { s2.description = xS.GetAttribute("Description"); } catch { };
-                                        try { s2.imagepath = xS.GetAttribute("ImagePath"); } catch { };
-                                        try { s2.starttype = xS.GetAttribute("StartType"); } catch { };
-                                        try { s2.servicetype = xS.GetAttribute("ServiceType"); } catch { };
-                                        try { s2.objectname = xS.GetAttribute("ObjectName"); } catch { };
+                                        try { service.name = xS.GetAttribute("Name"); } catch { };
+                                        try { service.displayname = xS.GetAttribute("DisplayName"); } catch { };
+                                        try { service.description = xS.GetAttribute("Description"); } catch { };
+                                        try { service.imagepath = xS.GetAttribute("ImagePath"); } catch { };
+                                        try { service.starttype = xS.GetAttribute("StartType"); } catch { };
+                                        try { service.servicetype = xS.GetAttribute("ServiceType"); } catch { };
+                                        try { service.objectname = xS.GetAttribute("ObjectName"); } catch { };
 
 
                                     }
                                 }
                                 catch { };
-                                if (s2 != null) manifest.extensions.ServiceList.Add(s2);
+                                if (service != null) manifest.extensions.ServiceList.Add(service);
                                 break;
 
 		                    case "DEPENDENTSERVICE":
-                                AppVManifest.DependentService d2;
+                                AppVManifest.DependentService dependentService;
                                 // DependentService entries without attributes are skipped. This
                                 // continue goes to the next loop iteration.
                                 if (!xS.HasAttributes) continue;
 
-                                d2 = new AppVManifest.DependentService();
+                                dependentService = new AppVManifest.DependentService();
 
                                 try
                                 {
-                                    d2.name = xS.GetAttribute("Name");
+                                    dependentService.name = xS.GetAttribute("Name");
                                     
                                     // The entry is attached to the last service in the list. If no
                                     // service has been added yet, the index is -1, the exception
                                     // is swallowed below, and the entry is dropped.
-                                    manifest.extensions.ServiceList[manifest.extensions.ServiceList.Count()-1].dependentServiceList.Add(d2);
+                                    manifest.extensions.ServiceList[manifest.extensions.ServiceList.Count()-1].dependentServiceList.Add(dependentService);
                                     
                                 }
                                 catch { };
@@ -337,16 +337,16 @@ namespace LookAtAppVFile
 		                    case "APPV:DEPENDENTSERVICE":
 		                        if (!xS.HasAttributes) continue;
 
-		                        d2 = new AppVManifest.DependentService();
+		                        dependentService = new AppVManifest.DependentService();
 
 		                        try
 		                        {
-		                            d2.name = xS.GetAttribute("Name");
+		                            dependentService.name = xS.GetAttribute("Name");
 		                            
 		                            // This is the same rule as the unprefixed case: the entry
 		                            // attaches to the last service, and is silently dropped when
 		                            // the list is empty.
-		                            manifest.extensions.ServiceList[manifest.extensions.ServiceList.Count() - 1].dependentServiceList.Add(d2);
+		                            manifest.extensions.ServiceList[manifest.extensions.ServiceList.Count() - 1].dependentServiceList.Add(dependentService);
 		                            
                                 }
                                 catch { };

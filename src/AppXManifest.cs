@@ -192,11 +192,11 @@ namespace LookAtAppVFile
                                 case "APPV:EXTENSION":
                                 case "APPV1.1:EXTENSION":
                                     if (!xR.HasAttributes) break;
-                                    string e = xR.GetAttribute("Category");
+                                    string category = xR.GetAttribute("Category");
                                     // Category is read with GetAttribute, which returns null when
                                     // the attribute is absent. That extension then goes to the
                                     // default branch, and the later extensions are still read.
-                                    switch (e?.ToUpper()) // extensions, the most complicated part
+                                    switch (category?.ToUpper()) // extensions, the most complicated part
                                     {
                                         case "APPV.APPPATH":
                                             // The flag is set before parsing here, so a failing
@@ -270,8 +270,8 @@ namespace LookAtAppVFile
                                             catch (Exception ex) { ManifestDebugToLog(11, "AppXManifest:SxSAss ERR=" + ex.Message); }
                                             break;
                                         default:
-                                            Unknown4Debug(e);
-                                            ManifestDebugToLog(11, "AppXManifest:Extensions Unknown attribute=" + e);
+                                            Unknown4Debug(category);
+                                            ManifestDebugToLog(11, "AppXManifest:Extensions Unknown attribute=" + category);
                                             break;
                                     }
                                     break;

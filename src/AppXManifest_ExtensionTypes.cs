@@ -129,7 +129,7 @@ namespace LookAtAppVFile
                       // in the model; a read failure is logged and the plugin is returned without
                       // it.
                       string sType = ReadInnerXmlToEndTag(xB);
-                      x.unknownsubcaretories.Add(sType);
+                      x.unknownsubcategories.Add(sType);
                     }
                     catch (Exception xE)
                     {

@@ -670,39 +670,39 @@ namespace LookAtAppVFile
         {
             try
             {
-                using (XmlReader xml1 = XmlReader.Create(fs))
+                using (XmlReader xR = XmlReader.Create(fs))
                 {
-                    while (xml1.Read())
+                    while (xR.Read())
                     {
-                        switch (xml1.NodeType)
+                        switch (xR.NodeType)
                         {
                             case XmlNodeType.Element:
                                 // Names are matched without a prefix here, unlike the manifest
                                 // parsers. Elements not listed are ignored silently.
-                                switch (xml1.Name.ToUpper())
+                                switch (xR.Name.ToUpper())
                                 {
                                     case "METADATA":
                                         break;
 
                                     case "FILESYSTEM":
-                                        if (xml1.HasAttributes)
+                                        if (xR.HasAttributes)
                                         {
                                             // GetAttribute returns null for a missing attribute,
                                             // so these fields can end up null even though they
                                             // start as "".
-                                            PVAD_Long = xml1.GetAttribute("Root");
-                                            PVAD_Short = xml1.GetAttribute("Short");
+                                            PVAD_Long = xR.GetAttribute("Root");
+                                            PVAD_Short = xR.GetAttribute("Short");
                                         }
                                         break;
 
                                     case "EMPTYDIRECTORIES":
                                         // The counting methods take a subtree reader, so ENTRY
                                         // elements outside these blocks are never counted.
-                                        Process_EmptyDirectories(xml1.ReadSubtree());
+                                        Process_EmptyDirectories(xR.ReadSubtree());
                                         break;
 
                                     case "OPAQUEDIRECTORIES":
-                                        Process_OpaqueDirectories(xml1.ReadSubtree());
+                                        Process_OpaqueDirectories(xR.ReadSubtree());
                                         break;
                                 }
                                 break;

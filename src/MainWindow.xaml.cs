@@ -293,7 +293,7 @@ namespace LookAtAppVFile
                 // ExtraData is built up as text, with records separated by "; " and each one shown
                 // as tag[length] in hex.
                 imps.ExtraData = "";
-                for (int inx4 = 0; inx4 < (ze.ExtraData?.Length ?? 0); )
+                for (int inxRecord = 0; inxRecord < (ze.ExtraData?.Length ?? 0); )
                 {
                     if (imps.ExtraData.Length > 0)
                         imps.ExtraData += "; ";
@@ -301,41 +301,41 @@ namespace LookAtAppVFile
                     // values, tag then payload length, so byte 0x34 then 0x12 reads as 0x1234. The
                     // header reads do not check that four bytes remain, so a record cut short near
                     // the end of the array throws IndexOutOfRangeException.
-                    int ed1 = ze.ExtraData[inx4] + ze.ExtraData[inx4 + 1] * 256;
-                    int ed2 = ze.ExtraData[inx4 + 2] + ze.ExtraData[inx4 + 3] * 256;
-                    imps.ExtraData += ed1.ToString("X") + "[" + ed2.ToString("X") + "]";
+                    int edTag = ze.ExtraData[inxRecord] + ze.ExtraData[inxRecord + 1] * 256;
+                    int edLength = ze.ExtraData[inxRecord + 2] + ze.ExtraData[inxRecord + 3] * 256;
+                    imps.ExtraData += edTag.ToString("X") + "[" + edLength.ToString("X") + "]";
                     // A record with a zero-length payload shows only its tag and length, such as
                     // "9[0]".
-                    if (ed2 > 0)
+                    if (edLength > 0)
                     {
-                        switch (ed1)
+                        switch (edTag)
                         {
                             case 1:
                                 // Tag 1 is the Zip64 extended-information record. Its payload holds
                                 // up to three 8-byte values at offsets 4, 12 and 20 after the
                                 // header, and each is read only when the payload reaches it.
                                 imps.ExtraData += ":";
-                                if (ed2 >= 8)
-                                    imps.ExtraData += " Uncompsz=" + System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 4).ToString();
-                                if (ed2 >= 16)
-                                    imps.ExtraData += " Compsz=" + System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 12).ToString();
-                                if (ed2 >= 24)
-                                    imps.ExtraData += " Offset=" + System.BitConverter.ToUInt64(ze.ExtraData, inx4 + 20).ToString();
+                                if (edLength >= 8)
+                                    imps.ExtraData += " Uncompsz=" + System.BitConverter.ToUInt64(ze.ExtraData, inxRecord + 4).ToString();
+                                if (edLength >= 16)
+                                    imps.ExtraData += " Compsz=" + System.BitConverter.ToUInt64(ze.ExtraData, inxRecord + 12).ToString();
+                                if (edLength >= 24)
+                                    imps.ExtraData += " Offset=" + System.BitConverter.ToUInt64(ze.ExtraData, inxRecord + 20).ToString();
                                 // A payload of 28 bytes adds a 4-byte disk number after the three
                                 // 8-byte values, at header offset 28.
-                                if (ed2 > 24)
-                                    imps.ExtraData += " disknum=" + System.BitConverter.ToUInt32(ze.ExtraData, inx4 + 28).ToString();
+                                if (edLength > 24)
+                                    imps.ExtraData += " disknum=" + System.BitConverter.ToUInt32(ze.ExtraData, inxRecord + 28).ToString();
                                 break;
                             default:
                                 // Every other tag is shown as its raw payload bytes in hex,
                                 // separated by commas, so a three-byte payload reads as "=1, A,
                                 // FF".
                                 imps.ExtraData += "=";
-                                for (int inx1 = 0; inx1 < ed2; inx1++)
+                                for (int inxByte = 0; inxByte < edLength; inxByte++)
                                 {
-                                    if (inx1 > 0)
+                                    if (inxByte > 0)
                                         imps.ExtraData += ", ";
-                                    imps.ExtraData += ze.ExtraData[inx4 + 4 + inx1].ToString("X");
+                                    imps.ExtraData += ze.ExtraData[inxRecord + 4 + inxByte].ToString("X");
                                 }
                                 break;
                         } // of switch
@@ -344,7 +344,7 @@ namespace LookAtAppVFile
                     // record, so a record tagged 1 with length 28 moves on 32 bytes. If the length
                     // runs past the end of the array, the loop exits on the next pass and only
                     // that last record's decode can throw.
-                    inx4 += 4 + ed2;
+                    inxRecord += 4 + edLength;
                 } // of for each
                 imps.IsFile = ze.IsFile;
                 imps.IsDirectory = ze.IsDirectory;

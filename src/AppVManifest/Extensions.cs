@@ -180,12 +180,11 @@ namespace LookAtAppVFile.AppVManifest
     }
 
     /// <summary>
-    /// unknownsubcaretories starts empty while registration and com start null. The field name is
-    /// used as spelled.
+    /// unknownsubcategories starts empty while registration and com start null.
     /// </summary>
     public class Extension_BrowserHelperObject
     {
-        public List<string> unknownsubcaretories = new List<string>();
+        public List<string> unknownsubcategories = new List<string>();
         public string subcategory;
         public BHO_Registration registration;
         public ComObject com;
