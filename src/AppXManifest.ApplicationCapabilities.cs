@@ -241,10 +241,7 @@ namespace LookAtAppVFile
                             case "APPV:CATEGORY":
                                 try
                                 {
-                                    AppVManifest.ComImplementedCategory comimplementedcategory = new AppVManifest.ComImplementedCategory();
-                                    // The instance created just above is replaced by the parser's
-                                    // result.
-                                    comimplementedcategory = ParseAComImplementedCategory(xC.ReadSubtree());
+                                    AppVManifest.ComImplementedCategory comimplementedcategory = ParseAComImplementedCategory(xC.ReadSubtree());
                                     if (comimplementedcategory != null)
                                     {
                                         comimplementedcategories.Add(comimplementedcategory);

@@ -493,10 +493,8 @@ namespace LookAtAppVFile
                             case "APPV:VERSIONS":
                                 try
                                 {
-                                    List<ComTypeLibraryVersion> vl = new List<ComTypeLibraryVersion>();
-                                    // This empty list is replaced by the parser's result, which is
-                                    // itself a new list and is not null.
-                                    vl = ParseAComTypeLibraryVersions(xC.ReadSubtree());
+                                    // The parser's result is a new list and is not null.
+                                    List<ComTypeLibraryVersion> vl = ParseAComTypeLibraryVersions(xC.ReadSubtree());
                                     // The list field is created only when there is something to
                                     // add, so a TypeLibrary with no Version entries keeps versions
                                     // null. A second Versions element is appended to the first one

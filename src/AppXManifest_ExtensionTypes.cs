@@ -131,9 +131,9 @@ namespace LookAtAppVFile
                       string sType = ReadInnerXmlToEndTag(xB);
                       x.unknownsubcategories.Add(sType);
                     }
-                    catch (Exception xE)
+                    catch (Exception ex)
                     {
-                      ManifestDebugToLog(11, "AppXManifest:Extension.BHO.UnknownType ERR=" + xE.Message);
+                      ManifestDebugToLog(11, "AppXManifest:Extension.BHO.UnknownType ERR=" + ex.Message);
                     }
                     continue;
                 }
@@ -567,32 +567,32 @@ namespace LookAtAppVFile
                 // Each field's read has its own try, so one bad value is logged at level 10 and
                 // the remaining fields are still read.
                 try { name = ReadElementContentToEndTag(xD); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.Name ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:AppPath.Name ERR=" + ex.Message); }
                 continue;
               case "CANACCEPTURL":
               case "APPV:CANACCEPTURL":
                 try { canAcceptURL = ReadElementContentToEndTag(xD); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.CanCaptureUTL ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:AppPath.CanCaptureUTL ERR=" + ex.Message); }
                 continue;
               case "SAVEURL":
               case "APPV:SAVEURL":
                 try { saveURL = ReadElementContentToEndTag(xD); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.SaveURL ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:AppPath.SaveURL ERR=" + ex.Message); }
                 continue;
               case "APPLICATIONPATH":
               case "APPV:APPLICATIONPATH":
                 try { appPath = ReadElementContentToEndTag(xD); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.ApplicationPath ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:AppPath.ApplicationPath ERR=" + ex.Message); }
                 continue;
               case "PATHENVIRONMENTVARIABLEPREFIX":
               case "APPV:PATHENVIRONMENTVARIABLEPREFIX":
                 try { pathEnvVar = ReadElementContentToEndTag(xD); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.PATHEnvironmentVariablePrefix ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:AppPath.PATHEnvironmentVariablePrefix ERR=" + ex.Message); }
                 continue;
               case "APPLICATIONID":
               case "APPV:APPLICATIONID":
                 try { appId = ReadElementContentToEndTag(xD); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:AppPath.ApplicationId ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:AppPath.ApplicationId ERR=" + ex.Message); }
                 continue;
             }
             Unknown4Debug(xD.Name);
@@ -618,7 +618,7 @@ namespace LookAtAppVFile
           manifest.extensions.ManifestAppPathList.AddNew(aPath);
         }
       }
-      catch (Exception xE1) { ManifestDebugToLog(11, "AppXManifest:AppPath ERR=" + xE1.Message); }
+      catch (Exception ex) { ManifestDebugToLog(11, "AppXManifest:AppPath ERR=" + ex.Message); }
     }
     /// <summary>
     /// Builds one shortcut and always appends it, even when no fields were read, so an empty
@@ -642,58 +642,58 @@ namespace LookAtAppVFile
               case "FILE":
               case "APPV:FILE":
                 try { shortcut.file = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.File ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.File ERR=" + ex.Message); }
                 continue;
               case "TARGET":
               case "APPV:TARGET":
                 try { shortcut.target = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Target ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Target ERR=" + ex.Message); }
                 continue;
               case "ICON":
               case "APPV:ICON":
                 try { shortcut.icon = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Icon ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Icon ERR=" + ex.Message); }
                 continue;
               case "ARGUMENTS":
               case "APPV:ARGUMENTS":
                 try { shortcut.arguments = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Arguments ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Arguments ERR=" + ex.Message); }
                 continue;
               case "WORKINGDIRECTORY":
               case "APPV:WORKINGDIRECTORY":
                 try { shortcut.workingdirectory = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.WorkingDirectory ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.WorkingDirectory ERR=" + ex.Message); }
                 continue;
               case "DESCRIPTION":
               case "APPV:DESCRIPTION":
                 try { shortcut.description = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Discription ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Discription ERR=" + ex.Message); }
                 continue;
               case "APPUSERMODELID":
               case "APPV:APPUSERMODELID":
                 try { shortcut.appusermodelid = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.AppUserModelId ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.AppUserModelId ERR=" + ex.Message); }
                 continue;
               case "SHOWCOMMAND":
               case "APPV:SHOWCOMMAND":
                 try { shortcut.showcommand = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.AppUserModelId ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.AppUserModelId ERR=" + ex.Message); }
                 continue;
               case "APPLICATIONID":
               case "APPV:APPLICATIONID":
                 try { shortcut.applicationid = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.ApplicationId ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.ApplicationId ERR=" + ex.Message); }
                 continue;
               case "HOTKEY":
               case "APPV:HOTKEY":
                 try { shortcut.hotkey = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Hotkey ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.Hotkey ERR=" + ex.Message); }
                 continue;
               case "APPUSERMODELEXCLUDEFROMSHOWINNEWINSTALL":
               case "APPV:APPUSERMODELEXCLUDEFROMSHOWINNEWINSTALL":
                 // The field name is an abbreviation of the element name in the case labels above.
                 try { shortcut.aumefsini = ReadElementContentToEndTag(xS); }
-                catch (Exception xE1) { ManifestDebugToLog(10, "AppXManifest:Shortcut.ReallyLongName ERR=" + xE1.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:Shortcut.ReallyLongName ERR=" + ex.Message); }
                 continue;
             }
             Unknown4Debug(xS.Name);
@@ -737,7 +737,7 @@ namespace LookAtAppVFile
                 {
                   ParseAComX86(xC.ReadSubtree(), comO);
                 }
-                catch (Exception xE2) { ManifestDebugToLog(10, "AppXManifest:COM.X86 ERR=" + xE2.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.X86 ERR=" + ex.Message); }
                 continue;
               case "X64":
               case "APPV:X64":
@@ -745,7 +745,7 @@ namespace LookAtAppVFile
                 {
                   ParseAComX64(xC.ReadSubtree(), comO);
                 }
-                catch (Exception xE2) { ManifestDebugToLog(10, "AppXManifest:COM.X64 ERR=" + xE2.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.X64 ERR=" + ex.Message); }
                 continue;
               case "PROGIDS":
               case "APPV:PROGIDS":
@@ -759,7 +759,7 @@ namespace LookAtAppVFile
                     comO.ProgIdList.Add(cpid);
                   }
                 }
-                catch (Exception xE2) { ManifestDebugToLog(10, "AppXManifest:COM.ProgIds ERR=" + xE2.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.ProgIds ERR=" + ex.Message); }
                 continue;
               case "TYPELIBRARIES":
               case "APPV:TYPELIBRARIES":
@@ -769,12 +769,12 @@ namespace LookAtAppVFile
                   // The type-library list is created only when the section returned at least one
                   // entry.
                   if (cTypeLibList.Count > 0 && comO.TypeLibraries == null) comO.TypeLibraries = new List<AppVManifest.ComTypeLibrary>();
-                  foreach (AppVManifest.ComTypeLibrary cseT in cTypeLibList)
+                  foreach (AppVManifest.ComTypeLibrary cTypeLib in cTypeLibList)
                   {
-                    comO.TypeLibraries.Add(cseT);
+                    comO.TypeLibraries.Add(cTypeLib);
                   }
                 }
-                catch (Exception xE2) { ManifestDebugToLog(10, "AppXManifest:COM.TypeLibraries ERR=" + xE2.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.TypeLibraries ERR=" + ex.Message); }
                 continue;
               case "APPIDS":
               case "APPV:APPIDS":
@@ -786,7 +786,7 @@ namespace LookAtAppVFile
                     comO.AppIdList.Add(comAppID);
                   }
                 }
-                catch (Exception xE2) { ManifestDebugToLog(10, "AppXManifest:COM.AppIds ERR=" + xE2.Message); }
+                catch (Exception ex) { ManifestDebugToLog(10, "AppXManifest:COM.AppIds ERR=" + ex.Message); }
                 continue;
             }
             Unknown4Debug(xC.Name);
