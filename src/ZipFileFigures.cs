@@ -23,10 +23,10 @@ namespace LookAtAppVFile
         public static long Get_LocatedEndOfCentralDir(this ZipFile zipFile)
         {
             long size = zipFile.Get_OverallFileSize();
-            int tail = (int)Math.Min(size, 22 + 65535);
+            int tail = (int)Math.Min(size, ZipConstants.EndOfCentralRecordBaseSize + 65535);
             byte[] buf = ReadBytes(zipFile, size - tail, tail);
-            for (int inx = tail - 22; inx >= 0; inx--)
-                if (BitConverter.ToUInt32(buf, inx) == 0x06054b50)
+            for (int inx = tail - ZipConstants.EndOfCentralRecordBaseSize; inx >= 0; inx--)
+                if (BitConverter.ToUInt32(buf, inx) == ZipConstants.EndOfCentralDirectorySignature)
                     return size - tail + inx;
             return -1;
         }
@@ -38,10 +38,10 @@ namespace LookAtAppVFile
         public static long Get_LocatedEndOf64bitCentralDir(this ZipFile zipFile)
         {
             long eocd = zipFile.Get_LocatedEndOfCentralDir();
-            if (eocd < 20)
+            if (eocd < ZipConstants.Zip64EndOfCentralDirectoryLocatorSize)
                 return -1;
-            byte[] locator = ReadBytes(zipFile, eocd - 20, 20);
-            if (BitConverter.ToUInt32(locator, 0) != 0x07064b50)
+            byte[] locator = ReadBytes(zipFile, eocd - ZipConstants.Zip64EndOfCentralDirectoryLocatorSize, ZipConstants.Zip64EndOfCentralDirectoryLocatorSize);
+            if (BitConverter.ToUInt32(locator, 0) != ZipConstants.Zip64CentralDirLocatorSignature)
                 return -1;
             return (long)BitConverter.ToUInt64(locator, 8);
         }
