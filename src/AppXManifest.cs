@@ -30,7 +30,10 @@ namespace LookAtAppVFile
         {
             if (x.IsEmptyElement) return "";
             x.Read();
-            return x.ReadContentAsString();
+            string text = x.ReadContentAsString();
+            if (x.NodeType != XmlNodeType.EndElement)
+                throw new XmlException(x.Name + " is a child element, not text.");
+            return text;
         }
 
         // Reads an element's inner markup as ReadInnerXml does, but leaves the reader on the

@@ -112,6 +112,8 @@ public class ParserTests
     {
         Manifest manifest = Parse(@"  <Properties>
     <DisplayName>Sample</DisplayName>
+    <Description>text<b/>more</Description>
+    <Logo>l.png</Logo>
   </Properties>
   <Unheard>
     <Child>text</Child>
@@ -128,6 +130,8 @@ public class ParserTests
   </appv:Extensions>");
 
         Assert.Equal("Sample", manifest.properties.DisplayName);
+        Assert.Null(manifest.properties.Description);
+        Assert.Equal("l.png", manifest.properties.Logo);
         Assert.Single(Assert.Single(manifest.extensions.ShellExtensions).unknowntypehandlers);
         Assert.Equal("a.ttf", Assert.Single(manifest.extensions.FontList).path);
     }
